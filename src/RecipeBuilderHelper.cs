@@ -1,0 +1,28 @@
+using Mafi;
+using Mafi.Core.Factory.Recipes;
+using Mafi.Core.Prototypes;
+using Mafi.Localization;
+using System.Reflection;
+
+namespace LivestockAndAgricultureMOD
+{
+    internal static class RecipeBuilderHelper
+    {
+        /// <summary>
+        /// Found once by reflection; if no such field exists, this is null and the SetValue below
+        /// throws.
+        /// </summary>
+        private static readonly FieldInfo NameField = typeof(ProtoBuilderState<RecipeProtoBuilder.State>)
+            .GetField("Name", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        public static RecipeProtoBuilder.State StartWithName(
+            this RecipeProtoBuilder builder, string englishName, RecipeProto.ID recipeId)
+        {
+            RecipeProtoBuilder.State __result = builder.Start(recipeId);
+            // The key is the recipe id plus "__name", with englishName as the fallback text.
+            LocStr locStr = ModTranslation.LocCompat.Str(recipeId.Value + "__name", englishName);
+            NameField.SetValue(__result, locStr);
+            return __result;
+        }
+    }
+}
