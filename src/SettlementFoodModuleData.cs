@@ -53,7 +53,7 @@ namespace LivestockAndAgricultureMOD
                         "[4][4][4][4][4][4][4][4][4][4][4]   ",
                     }
                 ),
-                LivestockAndAgricultureMOD.Costs.Buildings.SettlementFoodModule.MapToEntityCosts(registrator),
+                global::LivestockAndAgricultureMOD.Costs.Buildings.SettlementFoodModule.MapToEntityCosts(registrator),
                 3,
                 500.Quantity(),
                 new Mafi.Core.Entities.Static.Layout.LayoutEntityProto.Gfx(

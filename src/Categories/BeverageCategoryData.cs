@@ -14,7 +14,7 @@ public class BeverageCategoryData : IModData {
         var vitaminsCategory = registrator.PrototypesDb.GetOrThrow<FoodCategoryProto>(Ids.FoodCategories.Vitamins);
         // GetOrThrow throws if the milk product is not yet in the registry, so this data has to be
         // registered after the products.
-        var milkFluidProduct = registrator.PrototypesDb.GetOrThrow<ProductProto>(LivestockAndAgricultureMOD.Products.MilkFluid.MilkFluidId);
+        var milkFluidProduct = registrator.PrototypesDb.GetOrThrow<ProductProto>(global::LivestockAndAgricultureMOD.Products.MilkFluid.MilkFluidId);
         
         // Milk and can packs share the milk rate and Upoints from LivestockConfig, so changing
         // those settings changes both foods.
