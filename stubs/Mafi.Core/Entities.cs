@@ -382,7 +382,8 @@ namespace Mafi.Core.Entities {
   public sealed class EntitiesManager : IEntitiesManager {
     private readonly DependencyResolver m_resolver;
     private readonly List<IEntity> m_entities = new List<IEntity>();
-    private int m_lastId;
+    /// <summary>Ids are unique in the whole process, as they are in one game.</summary>
+    private static int s_lastId;
 
     public EntitiesManager(DependencyResolver resolver) { m_resolver = resolver; }
 
@@ -400,7 +401,7 @@ namespace Mafi.Core.Entities {
         .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return Type.EmptyTypes; } })
         .First(t => !t.IsAbstract && typeof(LayoutEntity).IsAssignableFrom(t)
           && t.GetConstructors().Any(c => c.GetParameters().Any(p => p.ParameterType == proto.GetType())));
-      var entity = (LayoutEntity)m_resolver.Instantiate(entityType, new EntityId(++m_lastId), proto, new TileTransform(default));
+      var entity = (LayoutEntity)m_resolver.Instantiate(entityType, new EntityId(System.Threading.Interlocked.Increment(ref s_lastId)), proto, new TileTransform(default));
       if (entity is IEntityWithWorkers withWorkers) {
         withWorkers.HasWorkersCached = true;
       }
