@@ -174,6 +174,7 @@ namespace LivestockAndAgricultureMOD
                     readable.Apply();
                     // Cache the tinted copy
                     s_tintedTextureCache[srcId] = readable;
+                    s_tintedTextureCache[readable.GetInstanceID()] = readable;
                     mat.mainTexture = readable;
                     tinted = true;
                 }

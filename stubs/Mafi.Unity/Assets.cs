@@ -53,12 +53,18 @@ namespace Mafi.Unity.Entities.Static {
 
   [GlobalDependency(RegistrationMode.AsSelf)]
   public sealed class LayoutEntityMbFactory {
-    /// <summary>Makes the game object of a built entity.</summary>
+    private readonly Dictionary<ILayoutEntity, Mafi.Unity.Entities.EntityMb> m_created = new Dictionary<ILayoutEntity, Mafi.Unity.Entities.EntityMb>();
+
+    /// <summary>Makes the game object of a built entity; an entity that has one gets it again.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public Mafi.Unity.Entities.EntityMb Create(ILayoutEntity entity) {
+      if (m_created.TryGetValue(entity, out Mafi.Unity.Entities.EntityMb existing)) {
+        return existing;
+      }
       var gameObject = new GameObject(entity.Prototype.Id.Value);
       var mb = gameObject.AddComponent<Mafi.Unity.Entities.EntityMb>();
       mb.Entity = entity;
+      m_created[entity] = mb;
       return mb;
     }
   }
