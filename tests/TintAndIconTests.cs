@@ -13,10 +13,6 @@ using Xunit;
 namespace LivestockAndAgricultureMOD.Tests {
   public class TintAndIconTests {
     /// <summary>The host's machine entity, which the stand-in lacks, so that EntitiesManager.Build builds machines.</summary>
-    private sealed class HostMachine : LayoutEntity {
-      public HostMachine(EntityId id, MachineProto proto, TileTransform transform, EntityContext context) : base(id, proto, transform, context) { }
-    }
-
     private static void frames(int count) {
       for (int i = 0; i < count; i++) {
         PlayerLoop.RunFrame();

@@ -5,6 +5,7 @@ using System.Linq;
 using Mafi.Collections.ImmutableCollections;
 using Mafi.Core.Entities;
 using Mafi.Core.Entities.Animations;
+using Mafi.Core.Entities.Static;
 using Mafi.Core.Entities.Static.Layout;
 using Mafi.Core.Factory.Recipes;
 using Mafi.Core.Mods;
@@ -62,6 +63,11 @@ namespace Mafi.Core.Factory.Machines {
     }
 
     internal void AddRecipe(RecipeProto recipe) => m_recipes.Add(recipe);
+  }
+
+  /// <summary>A built machine.</summary>
+  public class Machine : LayoutEntity {
+    public Machine(EntityId id, MachineProto proto, TileTransform transform, EntityContext context) : base(id, proto, transform, context) { }
   }
 
   public sealed class MachineProtoBuilder {
