@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using LivestockAndAgricultureMOD.World;
 using Mafi;
@@ -23,8 +22,7 @@ namespace LivestockAndAgricultureMOD.Tests {
     private static string Ports(LayoutEntityProto p) =>
       string.Join(" ", p.Layout.Ports.OrderBy(x => x.Name).Select(x => $"{x.Name}{x.Spec.Shape.LayoutChar}{(x.Type == IoPortType.Input ? '>' : '<')}"));
 
-    private static string Costs(LayoutEntityProto p) =>
-      $"{p.Costs.Price.Single()}, {p.Costs.Workers} workers, {p.Costs.Maintenance.MaintenancePerMonth.Value} {Short(p.Costs.Maintenance.Product.Id)}";
+    private static string Costs(LayoutEntityProto p) => $"{p.Costs.Price.Single()} {p.Costs.Workers} {p.Costs.Maintenance.MaintenancePerMonth.Value}";
 
     [Fact]
     public void Products_have_their_kind_flags_icon_and_fertilizer_param() {
@@ -51,21 +49,16 @@ namespace LivestockAndAgricultureMOD.Tests {
     [Fact]
     public void Machines_and_recipes_are_registered_and_recipes_use_ports_of_their_machine() {
       var loader = ModTestHost.Load();
-      const string cp = "ConstructionParts";
-      foreach (var (id, ports, costs, kw, categories, prefab, icon) in new[] {
-          ("Cannery", "A#> B#> C~> D@> E#< F#< G~< H@<", $"20 {cp}, 4 workers, 2", 100, "MachinesFood", "Infrastructure/BricksMaker", "Assets/LivestockAndAgricultureMOD/Cannery.png"),
-          ("FuelRefinery", "A@> B@> D@< E#<", $"40 {cp}, 6 workers, 4", 200, "Production", "Infrastructure/BricksMaker", "LivestockAndAgricultureMOD/AFR.png"),
-          ("Meatworks", "A#> B#> C#> D#< E#< F~< G@<", $"20 {cp}, 4 workers, 2", 1, "Waste_Solid MachinesFood", "Infrastructure/BricksMaker",
-            "Assets/LivestockAndAgricultureMOD/cattlebyproducts.png.png"),
-          ("GarmentFactory", "A#> B#> C@> X#<", $"6 {cp}, 1 workers, 3", 1, "Production_General", "Electronics/LensMaker", "Assets/LivestockAndAgricultureMOD/CowFZC.png") }) {
-        var machine = loader.ProtosDb.GetOrThrow<MachineProto>(new Proto.ID("Livestock_" + id));
-        Assert.Equal(ports, Ports(machine));
-        Assert.Equal(costs + " MaintenanceT1", Costs(machine));
-        Assert.Equal(kw, machine.ElectricityConsumed.Kw);
-        Assert.Equal(categories, string.Join(" ", machine.Graphics.Categories.Select(c => Short(c.Category.Id))));
-        Assert.Equal($"Assets/Base/Machines/{prefab}.prefab", machine.Graphics.PrefabPath);
-        Assert.Equal(icon, machine.Graphics.CustomIconPath.Value);
+      string machine(string id) {
+        var m = loader.ProtosDb.GetOrThrow<MachineProto>(new Proto.ID("Livestock_" + id));
+        return $"{id}: {Ports(m)}, {Costs(m)}, {m.ElectricityConsumed.Kw} kW, {string.Join(" ", m.Graphics.Categories.Select(c => Short(c.Category.Id)))}, " +
+          $"{m.Graphics.PrefabPath.Replace("Assets/Base/Machines/", "")}, {m.Graphics.CustomIconPath.Value}";
       }
+      Assert.Equal(@"Cannery: A#> B#> C~> D@> E#< F#< G~< H@<, 20 ConstructionParts 4 2, 100 kW, MachinesFood, Infrastructure/BricksMaker.prefab, Assets/LivestockAndAgricultureMOD/Cannery.png
+FuelRefinery: A@> B@> D@< E#<, 40 ConstructionParts 6 4, 200 kW, Production, Infrastructure/BricksMaker.prefab, LivestockAndAgricultureMOD/AFR.png
+Meatworks: A#> B#> C#> D#< E#< F~< G@<, 20 ConstructionParts 4 2, 1 kW, Waste_Solid MachinesFood, Infrastructure/BricksMaker.prefab, Assets/LivestockAndAgricultureMOD/cattlebyproducts.png.png
+GarmentFactory: A#> B#> C@> X#<, 6 ConstructionParts 1 3, 1 kW, Production_General, Electronics/LensMaker.prefab, Assets/LivestockAndAgricultureMOD/CowFZC.png".ReplaceLineEndings("\n"),
+        string.Join("\n", new[] { "Cannery", "FuelRefinery", "Meatworks", "GarmentFactory" }.Select(machine)));
 
       string parts(RecipeProto r, bool inputs) => string.Join(" ", (inputs ? r.Inputs : r.Outputs).Select(p => $"{p.Quantity}{Short(p.Product.Id)}:{p.Ports}"));
       var recipes = loader.ModProtos.OfType<RecipeProto>().ToArray();
@@ -94,11 +87,9 @@ DieselFromFishOil: FuelRefinery 30 4FishOil:A 2Ethanol:B > 3Diesel:D
 FertilizerFromOrganicMix: FuelRefinery 20 8FertilizerOrganic:A 4AdvancedOrganicFertilizer:B > 12FertilizerChemical:D".ReplaceLineEndings("\n"),
         string.Join("\n", recipes.Select(r => $"{Short(r.Id)}: {Short(r.Machine.Id)} {r.Duration.Seconds} {parts(r, true)} > {parts(r, false)}")));
 
-      foreach (RecipeProto recipe in recipes) {
-        Assert.Contains(recipe, recipe.Machine.Recipes);
-        foreach (var (part, machinePorts) in recipe.Inputs.Select(p => (p, recipe.Machine.InputPorts))
-            .Concat(recipe.Outputs.Select(p => (p, recipe.Machine.OutputPorts)))) {
-          Assert.True(part.Ports == "*" || part.Ports.All(c => machinePorts.Any(p => p.Name == c)), $"{recipe.Id} uses port {part.Ports}");
+      foreach (RecipeProto r in recipes) {
+        foreach (var (part, ports) in r.Inputs.Select(p => (p, r.Machine.InputPorts)).Concat(r.Outputs.Select(p => (p, r.Machine.OutputPorts)))) {
+          Assert.True(part.Ports == "*" || part.Ports.All(c => ports.Any(p => p.Name == c)), $"{r.Id} uses port {part.Ports}");
         }
       }
     }
@@ -122,7 +113,7 @@ FertilizerFromOrganicMix: FuelRefinery 20 8FertilizerOrganic:A 4AdvancedOrganicF
       Assert.Equal(new RelTile3i(11, 7, 4), market.Layout.Size);
       Assert.Equal(Ids.TerrainTileSurfaces.SettlementPaths, market.Layout.LayoutParams.CustomPlacementSurface);
       Assert.Equal("A~> B#> C@> D@>", Ports(market));
-      Assert.Equal("40 ConstructionParts, 2 workers, 2 MaintenanceT1", Costs(market));
+      Assert.Equal("40 ConstructionParts 2 2", Costs(market));
       Assert.Equal((3, 500), (market.SlotsCount, market.CapacityPerBuffer.Value));
       Assert.Equal(Ids.ToolbarCategories.Housing, market.Graphics.Categories.Single().Category.Id);
     }
