@@ -263,8 +263,8 @@ namespace Mafi.Core.Factory.InstalledProducts {
           w.WriteGeneric(helper.m_registry);
           w.WriteInt((int)helper.LogisticsInputMode);
           w.WriteInt((int)helper.LogisticsOutputMode);
-          w.WriteGeneric(helper.m_inputBuffers.ToImmutableArray());
-          w.WriteGeneric(helper.m_outputBuffers.ToImmutableArray());
+          ImmutableArray<IProductBuffer>.Serialize(helper.m_inputBuffers.ToImmutableArray(), w);
+          ImmutableArray<IProductBuffer>.Serialize(helper.m_outputBuffers.ToImmutableArray(), w);
         });
       }
     }
@@ -276,8 +276,8 @@ namespace Mafi.Core.Factory.InstalledProducts {
           helper.m_registry = r.ReadGenericAs<IVehicleBuffersRegistry>();
           helper.LogisticsInputMode = (EntityLogisticsMode)r.ReadInt();
           helper.LogisticsOutputMode = (EntityLogisticsMode)r.ReadInt();
-          helper.m_inputBuffers = r.ReadGenericAs<ImmutableArray<IProductBuffer>>().ToList();
-          helper.m_outputBuffers = r.ReadGenericAs<ImmutableArray<IProductBuffer>>().ToList();
+          helper.m_inputBuffers = ImmutableArray<IProductBuffer>.Deserialize(r).ToList();
+          helper.m_outputBuffers = ImmutableArray<IProductBuffer>.Deserialize(r).ToList();
         });
       }
       return value;
