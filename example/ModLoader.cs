@@ -29,7 +29,8 @@ namespace LivestockExample {
       ModProtos = modProtos;
     }
 
-    public static ModLoader Load(string modFolder, bool gameWasLoaded = false) {
+    /// <summary>loadSave reads a saved game with the new game's services; it runs before the mod's Initialize.</summary>
+    public static ModLoader Load(string modFolder, bool gameWasLoaded = false, Action<DependencyResolver> loadSave = null) {
       var protosDb = new ProtosDb();
       var registrator = new ProtoRegistrator(protosDb);
       BaseData.Register(registrator);
@@ -48,6 +49,7 @@ namespace LivestockExample {
       mod.RegisterDependencies(depBuilder, protosDb, gameWasLoaded);
       DependencyResolver resolver = depBuilder.BuildResolver();
       mod.EarlyInit(resolver);
+      loadSave?.Invoke(resolver);
       mod.Initialize(resolver, gameWasLoaded);
       return new ModLoader(protosDb, mod, resolver, protosDb.All<Proto>().Where(p => !baseProtos.Contains(p)).ToArray());
     }

@@ -6,6 +6,6 @@ namespace LivestockAndAgricultureMOD.Tests {
   internal static class ModTestHost {
     public static string ModFolder => Path.GetDirectoryName(typeof(LivestockAndAgricultureMOD).Assembly.Location);
 
-    public static ModLoader Load(bool gameWasLoaded = false) => ModLoader.Load(ModFolder, gameWasLoaded);
+    public static ModLoader Load(bool gameWasLoaded = false, System.Action<Mafi.DependencyResolver> loadSave = null) => ModLoader.Load(ModFolder, gameWasLoaded, loadSave);
   }
 }

@@ -168,9 +168,9 @@ namespace Mafi.Core.Buildings.Settlements {
     }
   }
 
-  /// <summary>A settlement's food market; it accepts the foods known when it was built.</summary>
+  /// <summary>A settlement's food market; it accepts the foods known when it was built, and a save keeps them.</summary>
   public sealed class SettlementFoodModule : LayoutEntity {
-    private readonly HashSet<ProductProto> m_acceptedProducts;
+    private HashSet<ProductProto> m_acceptedProducts;
     public IReadOnlyCollection<ProductProto> AcceptedProducts => m_acceptedProducts;
 
     public SettlementFoodModule(EntityId id, SettlementFoodModuleProto proto, TileTransform transform, EntityContext context, ProtosDb protosDb)
@@ -182,5 +182,34 @@ namespace Mafi.Core.Buildings.Settlements {
 
     /// <summary>Answers false when the product was accepted already.</summary>
     public bool AddAcceptedProduct(ProductProto product) => m_acceptedProducts.Add(product);
+
+    protected override void SerializeData(BlobWriter writer) {
+      base.SerializeData(writer);
+      writer.WriteInt(m_acceptedProducts.Count);
+      foreach (ProductProto product in m_acceptedProducts) {
+        writer.WriteGeneric(product);
+      }
+    }
+
+    protected override void DeserializeData(BlobReader reader) {
+      base.DeserializeData(reader);
+      m_acceptedProducts = new HashSet<ProductProto>();
+      for (int count = reader.ReadInt(); count > 0; count--) {
+        m_acceptedProducts.Add(reader.ReadGenericAs<ProductProto>());
+      }
+    }
+
+    public static void Serialize(SettlementFoodModule value, BlobWriter writer) {
+      if (writer.TryStartClassSerialization(value)) {
+        writer.EnqueueDataSerialization(value, (o, w) => ((SettlementFoodModule)o).SerializeData(w));
+      }
+    }
+
+    public static SettlementFoodModule Deserialize(BlobReader reader) {
+      if (reader.TryStartClassDeserialization(out SettlementFoodModule value)) {
+        reader.EnqueueDataDeserialization(value, (o, r) => ((SettlementFoodModule)o).DeserializeData(r));
+      }
+      return value;
+    }
   }
 }
