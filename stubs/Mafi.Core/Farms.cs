@@ -127,9 +127,9 @@ namespace Mafi.Core.Buildings.Farms {
 
     public State CurrentState => !IsEnabled ? State.Paused : AnimalsCount == 0 ? State.NoAnimals : State.Working;
 
-    /// <summary>Adds up to the farm's capacity; answers how many were added.</summary>
+    /// <summary>Adds up to the farm's capacity (a negative count takes animals away); answers how many were added.</summary>
     public int AddAnimals(int count) {
-      int added = Math.Max(0, Math.Min(count, Prototype.AnimalsCapacity - AnimalsCount));
+      int added = Math.Min(count, Prototype.AnimalsCapacity - AnimalsCount);
       AnimalsCount += added;
       return added;
     }
