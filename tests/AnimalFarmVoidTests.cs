@@ -3,6 +3,8 @@ using LivestockAndAgricultureMOD.Buildings;
 using Mafi.Core;
 using Mafi.Core.Buildings.Farms;
 using Mafi.Core.Entities;
+using Mafi.Core.Entities.Static;
+using Mafi.Core.Entities.Static.Layout;
 using Mafi.Core.Input;
 using Mafi.Core.Prototypes;
 using Mafi.Unity.Ui;
@@ -22,8 +24,7 @@ namespace LivestockAndAgricultureMOD.Tests {
       m_scheduler = m_loader.Resolver.Resolve<InputScheduler>();
     }
 
-    private Mafi.Core.Entities.Static.LayoutEntity build(Mafi.Core.Entities.Static.Layout.LayoutEntityProto proto) =>
-      m_loader.Resolver.Resolve<EntitiesManager>().Build(proto);
+    private LayoutEntity build(LayoutEntityProto proto) => m_loader.Resolver.Resolve<EntitiesManager>().Build(proto);
 
     private AddAnimalsFromVoidCmd schedule(EntityId id, int count) {
       var cmd = new AddAnimalsFromVoidCmd(id, count);
@@ -49,10 +50,10 @@ namespace LivestockAndAgricultureMOD.Tests {
       button.Click();
       Assert.Equal(40, m_farm.AnimalsCount);
 
-      var paused = (AnimalFarm)build(m_farm.Prototype);
-      paused.SetPaused(true);
-      var pausedInspector = (BaseInspector<AnimalFarm>)m_loader.Resolver.Resolve<UiContext>().OpenInspector(paused);
-      Assert.False(pausedInspector.TopRightButtons.OfType<ButtonIcon>().Single().IsEnabled);
+      m_farm.SetPaused(true);
+      m_farm.AddAnimals(-40);
+      inspector.Refresh();
+      Assert.False(button.IsEnabled);
     }
 
     [Fact]
@@ -100,8 +101,7 @@ namespace LivestockAndAgricultureMOD.Tests {
       controls.OfType<Toggle>().Single().SetValueByPlayer(false);
       slider.SetStepByPlayer(3);
       var cmds = m_scheduler.ScheduledCommands.Skip(first).ToArray();
-      Assert.Equal(new[] { 50, -50, -10000 }, cmds.Take(3).Select(c => ((MoveAnimalsCmd)c).Count));
-      Assert.All(cmds.Take(3), c => Assert.Equal(m_farm.Id, ((MoveAnimalsCmd)c).FarmId));
+      Assert.Equal(new[] { 50, -50, -10000 }, cmds.Take(3).Cast<MoveAnimalsCmd>().Select(c => c.FarmId == m_farm.Id ? c.Count : 0));
       Assert.Equal(m_farm.Id, Assert.IsType<AnimalFarmToggleGrowthPauseCmd>(cmds[3]).FarmId);
       Assert.Null(Assert.IsType<AnimalFarmSetSlaughterLimitCmd>(cmds[4]).SlaughterStep);
       Assert.Equal(3, Assert.IsType<AnimalFarmSetSlaughterLimitCmd>(cmds[5]).SlaughterStep);

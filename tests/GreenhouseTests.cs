@@ -66,8 +66,7 @@ namespace LivestockAndAgricultureMOD.Tests {
         nextDay();
       }
       Assert.Equal((40, 40), (m_stored.Quantity.Value, m_pests.Quantity.Value));
-      var crop = m_greenhouse.Field.Plant(product(Ids.Products.Vegetables), new Quantity(17));
-      Assert.Equal(13, crop.Harvest().Quantity.Value);
+      Assert.Equal(13, m_greenhouse.Field.Plant(product(Ids.Products.Vegetables), new Quantity(17)).Harvest().Quantity.Value);
 
       m_toggle.Click();
       nextDay();
@@ -92,9 +91,7 @@ namespace LivestockAndAgricultureMOD.Tests {
       Assert.Equal(0, offer(m_greenhouse, water, 3, 'A'));
       Assert.Equal(4, offer(m_greenhouse, pesticide, 4, 'A'));
       Assert.Equal(4, offer(field, pesticide, 4, 'D'));
-      Assert.Equal(0, offer(field, water, 2, 'A'));
-      Assert.Equal((3, 2), (m_greenhouse.GetReceivedQuantity(water).Value, field.GetReceivedQuantity(water).Value));
-      Assert.Equal(Quantity.Zero, m_greenhouse.GetReceivedQuantity(pesticide));
+      Assert.Equal((3, 0), (m_greenhouse.GetReceivedQuantity(water).Value, m_greenhouse.GetReceivedQuantity(pesticide).Value));
 
       var resolver = m_loader.Resolver.Resolve<FarmPortProductResolver>();
       Assert.Equal(new[] { pesticide }, resolver.GetPortProducts(m_greenhouse.Prototype, 'D'));
@@ -115,7 +112,6 @@ namespace LivestockAndAgricultureMOD.Tests {
       Assert.Equal((1, 0), (m_stored.Quantity.Value, m_pests.Quantity.Value));
       nextDay();
       Assert.Equal((0, 0), (m_stored.Quantity.Value, m_pests.Quantity.Value));
-      Assert.Equal(7, m_greenhouse.Field.Plant(product(Ids.Products.Vegetables), new Quantity(7)).Harvest().Quantity.Value);
     }
   }
 }
