@@ -129,7 +129,7 @@ namespace Mafi.Core.Buildings.Farms {
 
     /// <summary>Adds up to the farm's capacity (a negative count takes animals away); answers how many were added.</summary>
     public int AddAnimals(int count) {
-      int added = Math.Min(count, Prototype.AnimalsCapacity - AnimalsCount);
+      int added = Math.Max(-AnimalsCount, Math.Min(count, Prototype.AnimalsCapacity - AnimalsCount));
       AnimalsCount += added;
       return added;
     }

@@ -1,6 +1,7 @@
 // Stand-in of the host game's UI, so that the mod can run here: the UI context, the inspectors of
 // entities and their status line.
 using System;
+using System.Runtime.CompilerServices;
 using Mafi.Core.Buildings.Farms;
 using Mafi.Core.Entities;
 using Mafi.Core.Input;
@@ -98,6 +99,7 @@ namespace Mafi.Unity.Ui.Inspectors {
   using Mafi.Unity.Ui.Library.Inspectors;
 
   public class FarmInspector : BaseInspector<Farm> {
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public FarmInspector(UiContext context) : base(context) {
       Observe(() => Entity.IsEnabled).Do(isEnabled => {
         if (isEnabled) { Status.AsWorking(); } else { Status.AsPaused(); }
@@ -106,6 +108,7 @@ namespace Mafi.Unity.Ui.Inspectors {
   }
 
   internal class AnimalFarmInspector : BaseInspector<AnimalFarm> {
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public AnimalFarmInspector(UiContext context) : base(context) {
       var animals = new BufferWithSlider();
       AddPanel(animals);
