@@ -34,7 +34,6 @@ namespace Mafi.Collections.ImmutableCollections {
 
     private T[] items => m_items ?? Array.Empty<T>();
     public int Length => items.Length;
-    public bool IsEmpty => Length == 0;
     public T this[int index] => items[index];
 
     public ImmutableArray<T> Add(T item) => new ImmutableArray<T>(items.Append(item).ToArray());

@@ -115,8 +115,6 @@ namespace Mafi {
     public bool Equals(Percent other) => Fraction == other.Fraction;
     public override bool Equals(object obj) => obj is Percent p && Equals(p);
     public override int GetHashCode() => Fraction.GetHashCode();
-    public static bool operator ==(Percent a, Percent b) => a.Equals(b);
-    public static bool operator !=(Percent a, Percent b) => !a.Equals(b);
     public override string ToString() => (Fraction * 100).ToStringRounded(2) + "%";
   }
 
@@ -185,8 +183,6 @@ namespace Mafi {
     public bool Equals(Duration other) => Ticks == other.Ticks;
     public override bool Equals(object obj) => obj is Duration d && Equals(d);
     public override int GetHashCode() => Ticks;
-    public static bool operator ==(Duration a, Duration b) => a.Ticks == b.Ticks;
-    public static bool operator !=(Duration a, Duration b) => a.Ticks != b.Ticks;
     public override string ToString() => Seconds + " s";
   }
 
@@ -197,8 +193,6 @@ namespace Mafi {
     public bool Equals(Upoints other) => Value == other.Value;
     public override bool Equals(object obj) => obj is Upoints u && Equals(u);
     public override int GetHashCode() => Value.GetHashCode();
-    public static bool operator ==(Upoints a, Upoints b) => a.Equals(b);
-    public static bool operator !=(Upoints a, Upoints b) => !a.Equals(b);
     public override string ToString() => Value + " Upoints";
   }
 
@@ -222,10 +216,7 @@ namespace Mafi {
 
   public readonly record struct AngleDegrees1f(float Degrees);
 
-  public sealed class Tag {
-    public readonly string Name;
-    public Tag(string name) { Name = name; }
-  }
+  public sealed class Tag { }
 
   public readonly record struct VersionSlim(int Major, int Minor, int Patch);
 

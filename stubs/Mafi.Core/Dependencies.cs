@@ -115,8 +115,6 @@ namespace Mafi {
     }
 
     /// <summary>Creates a new instance; its constructor takes the given arguments by type and the rest from here.</summary>
-    public T Instantiate<T>(params object[] arguments) => (T)Instantiate(typeof(T), arguments);
-
     public object Instantiate(Type type, params object[] arguments) {
       ConstructorInfo ctor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
       var remaining = new List<object>(arguments);

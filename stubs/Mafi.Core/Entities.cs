@@ -37,7 +37,6 @@ namespace Mafi.Core {
   /// <summary>Callbacks kept with their owners; an owner can remove its own callback again.</summary>
   public sealed class Event {
     private readonly List<(object Owner, Action Callback)> m_callbacks = new List<(object, Action)>();
-    public int Count => m_callbacks.Count;
     public void Add<T>(T owner, Action callback) where T : class => m_callbacks.Add((owner, callback));
     public void Remove<T>(T owner, Action callback) where T : class => m_callbacks.Remove((owner, callback));
     public void Invoke() {
@@ -93,7 +92,7 @@ namespace Mafi.Core.Simulation {
 
 namespace Mafi.Core.Buildings {
 
-  public enum EntityLogisticsMode { Default, Off, On }
+  public enum EntityLogisticsMode { Default, Off }
 
   public interface IEntityWithLogisticsControl {
     bool CanDisableLogisticsInput { get; }
@@ -190,7 +189,6 @@ namespace Mafi.Core.Vehicles {
   public interface IVehicleBuffersRegistry {
     void RegisterBuffer(IProductBuffer buffer);
     void UnregisterBuffer(IProductBuffer buffer);
-    bool IsRegistered(IProductBuffer buffer);
   }
 
   /// <summary>The buffers that trucks deliver to or pick up from.</summary>
@@ -199,7 +197,6 @@ namespace Mafi.Core.Vehicles {
     private readonly HashSet<IProductBuffer> m_buffers = new HashSet<IProductBuffer>();
     public void RegisterBuffer(IProductBuffer buffer) => m_buffers.Add(buffer);
     public void UnregisterBuffer(IProductBuffer buffer) => m_buffers.Remove(buffer);
-    public bool IsRegistered(IProductBuffer buffer) => m_buffers.Contains(buffer);
   }
 }
 
@@ -213,8 +210,6 @@ namespace Mafi.Core.Factory.InstalledProducts {
     private List<IProductBuffer> m_outputBuffers = new List<IProductBuffer>();
     public EntityLogisticsMode LogisticsInputMode { get; private set; }
     public EntityLogisticsMode LogisticsOutputMode { get; private set; }
-    public IReadOnlyList<IProductBuffer> InputBuffers => m_inputBuffers;
-    public IReadOnlyList<IProductBuffer> OutputBuffers => m_outputBuffers;
 
     public AutoBufferLogisticsHelper(IEntity entity, EntityGeneralPriorityProvider inputPriority, EntityGeneralPriorityProvider outputPriority, IVehicleBuffersRegistry registry) {
       m_registry = registry;
@@ -289,7 +284,6 @@ namespace Mafi.Core.Entities {
 
   public interface IEntity : IIsSafeAsHashKey {
     EntityId Id { get; }
-    bool IsEnabled { get; }
   }
 
   public interface IEntityWithWorkers : IEntity {
@@ -334,7 +328,6 @@ namespace Mafi.Core.Entities {
     }
 
     public virtual bool CanBePaused => false;
-    public bool IsPaused => m_isPaused;
     public bool IsEnabled => !m_isPaused && !IsDestroyed;
     public bool IsNotEnabled => !IsEnabled;
     protected virtual bool IsEnabledNow => IsEnabled;
@@ -476,7 +469,6 @@ namespace Mafi.Core.Entities.Static {
 
   public interface IProductBuffer {
     ProductProto Product { get; }
-    Quantity Capacity { get; }
     Quantity Quantity { get; }
     Quantity Clear();
   }

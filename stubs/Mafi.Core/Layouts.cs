@@ -10,7 +10,7 @@ using Mafi.Core.Prototypes;
 
 namespace Mafi.Core.Ports.Io {
 
-  public enum IoPortType { Any, Input, Output }
+  public enum IoPortType { Input, Output }
 
   /// <summary>The shape of a port: unit (#), loose (~) or fluid (@).</summary>
   public sealed class IoPortShapeProto : Proto {

@@ -13,7 +13,6 @@ namespace Mafi.Localization {
     public readonly string Id;
     public readonly string TranslatedString;
     public LocStr1(string id, string translatedString) { Id = id; TranslatedString = translatedString; }
-    public LocStrFormatted Format(object arg) => new LocStrFormatted(string.Format(TranslatedString, arg));
   }
 
   public readonly struct LocStr2 {

@@ -16,7 +16,7 @@ using Mafi.Localization;
 namespace Mafi.Core.Entities.Animations {
 
   public sealed class AnimationWithPauseParams {
-    public enum Mode { PauseAtFirstFrameAtEnd, PauseAtLastFrameAtEnd }
+    public enum Mode { PauseAtFirstFrameAtEnd }
   }
 
   public sealed class AnimationParams {
@@ -52,8 +52,6 @@ namespace Mafi.Core.Factory.Machines {
     public readonly Electricity ElectricityConsumed;
     public readonly Computing ComputingConsumed;
     public readonly ImmutableArray<AnimationParams> AnimationParams;
-    private readonly List<RecipeProto> m_recipes = new List<RecipeProto>();
-    public IReadOnlyList<RecipeProto> Recipes => m_recipes;
 
     public MachineProto(ID id, Str strings, EntityLayout layout, EntityCosts costs, Electricity electricityConsumed, Computing computingConsumed,
         ImmutableArray<AnimationParams> animationParams, Gfx graphics) : base(id, strings, layout, costs, graphics) {
@@ -61,8 +59,6 @@ namespace Mafi.Core.Factory.Machines {
       ComputingConsumed = computingConsumed;
       AnimationParams = animationParams;
     }
-
-    internal void AddRecipe(RecipeProto recipe) => m_recipes.Add(recipe);
   }
 
   /// <summary>A built machine.</summary>
@@ -171,7 +167,6 @@ namespace Mafi.Core.Factory.Recipes {
       public RecipeProto BuildAndAdd() {
         var recipe = new RecipeProto(m_id, Proto.CreateStr(m_id, NameText), m_machine, m_inputs.ToImmutableArray(), m_outputs.ToImmutableArray(), m_duration);
         Registrator.PrototypesDb.Add(recipe);
-        m_machine?.AddRecipe(recipe);
         return recipe;
       }
     }

@@ -47,7 +47,7 @@ namespace Mafi.Core.Products {
     }
   }
 
-  public enum CountableProductStackingMode { Auto, Stacked, Pallet }
+  public enum CountableProductStackingMode { }
 
   public sealed class CountableProductProto : ProductProto {
     public readonly Quantity MaxQuantityPerTransportedProduct;
@@ -185,9 +185,9 @@ namespace Mafi.Core.Products {
     public override string ToString() => $"{Quantity} {Product?.Id}";
   }
 
-  public enum CreateReason { General, ManualProduction, Produced }
+  public enum CreateReason { ManualProduction }
 
-  public enum DestroyReason { General, Spoiled, Cleared }
+  public enum DestroyReason { Spoiled, Cleared }
 
   public sealed class ProductStats {
     public readonly ProductProto Product;

@@ -31,8 +31,6 @@ namespace Mafi.Core.Syncers {
     }
 
     public Syncer<T1, T2, T3> Observe<T3>(Func<T3> getter3) => new Syncer<T1, T2, T3>(m_register, m_getter1, m_getter2, getter3);
-
-    public void Do(Action<T1, T2> action) => Syncer.Register(m_register, () => new object[] { m_getter1(), m_getter2() }, v => action((T1)v[0], (T2)v[1]));
   }
 
   public sealed class Syncer<T1, T2, T3> {

@@ -171,7 +171,6 @@ namespace Mafi.Core.Buildings.Settlements {
   /// <summary>A settlement's food market; it accepts the foods known when it was built, and a save keeps them.</summary>
   public sealed class SettlementFoodModule : LayoutEntity {
     private HashSet<ProductProto> m_acceptedProducts;
-    public IReadOnlyCollection<ProductProto> AcceptedProducts => m_acceptedProducts;
 
     public SettlementFoodModule(EntityId id, SettlementFoodModuleProto proto, TileTransform transform, EntityContext context, ProtosDb protosDb)
         : base(id, proto, transform, context) {
