@@ -1,6 +1,5 @@
 // Stand-in of the host game, so that the mod can run here: the game's own ids, costs and
 // registrations (base data), which the host runs before the mod.
-using Mafi.Base.Prototypes.Products;
 using Mafi.Collections.ImmutableCollections;
 using Mafi.Core.Buildings.Farms;
 using Mafi.Core.Entities.Static.Layout;
@@ -29,15 +28,7 @@ namespace Mafi.Base.Prototypes.Products {
   }
 
   public sealed class ProductTextures {
-    public readonly string AlbedoPath;
-    public readonly string NormalsPath;
-    public readonly string SmoothMetalPath;
-
-    public ProductTextures(string albedoPath, string normalsPath, string smoothMetalPath) {
-      AlbedoPath = albedoPath;
-      NormalsPath = normalsPath;
-      SmoothMetalPath = smoothMetalPath;
-    }
+    public ProductTextures(string albedoPath, string normalsPath, string smoothMetalPath) { }
   }
 }
 

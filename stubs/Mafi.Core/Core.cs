@@ -36,7 +36,6 @@ namespace Mafi {
     public static readonly Option<T> None = default;
     public static implicit operator Option<T>(T value) => new Option<T>(value);
     public static implicit operator Option<T>(NoneOption none) => default;
-    public override string ToString() => HasValue ? m_value.ToString() : "None";
   }
 
   public static class OptionExtensions {
@@ -115,7 +114,6 @@ namespace Mafi {
     public bool Equals(Percent other) => Fraction == other.Fraction;
     public override bool Equals(object obj) => obj is Percent p && Equals(p);
     public override int GetHashCode() => Fraction.GetHashCode();
-    public override string ToString() => (Fraction * 100).ToStringRounded(2) + "%";
   }
 
   public readonly struct Quantity : IComparable<Quantity>, IEquatable<Quantity> {
@@ -166,7 +164,6 @@ namespace Mafi {
     public bool Equals(PartialQuantity other) => Value == other.Value;
     public override bool Equals(object obj) => obj is PartialQuantity q && Equals(q);
     public override int GetHashCode() => Value.GetHashCode();
-    public override string ToString() => Value.ToString();
     public static void Serialize(PartialQuantity value, Serialization.BlobWriter writer) => writer.WriteDouble(value.Value.ToDouble());
     public static PartialQuantity Deserialize(Serialization.BlobReader reader) => new PartialQuantity(Fix32.FromDouble(reader.ReadDouble()));
   }
@@ -183,7 +180,6 @@ namespace Mafi {
     public bool Equals(Duration other) => Ticks == other.Ticks;
     public override bool Equals(object obj) => obj is Duration d && Equals(d);
     public override int GetHashCode() => Ticks;
-    public override string ToString() => Seconds + " s";
   }
 
   /// <summary>Unity points, the settlements' currency of happiness.</summary>
@@ -193,7 +189,6 @@ namespace Mafi {
     public bool Equals(Upoints other) => Value == other.Value;
     public override bool Equals(object obj) => obj is Upoints u && Equals(u);
     public override int GetHashCode() => Value.GetHashCode();
-    public override string ToString() => Value + " Upoints";
   }
 
   public readonly record struct Electricity(int Kw);

@@ -8,15 +8,11 @@ using Mafi.Collections.ImmutableCollections;
 using Mafi.Core.Buildings;
 using Mafi.Core.Economy;
 using Mafi.Core.Entities;
-using Mafi.Core.Entities.Animations;
 using Mafi.Core.Entities.Static;
 using Mafi.Core.Entities.Static.Layout;
-using Mafi.Core.Maintenance;
-using Mafi.Core.Ports;
 using Mafi.Core.Ports.Io;
 using Mafi.Core.Products;
 using Mafi.Core.Prototypes;
-using Mafi.Core.Simulation;
 using Mafi.Core.Vehicles;
 using Mafi.Localization;
 using Mafi.Serialization;
@@ -58,13 +54,9 @@ namespace Mafi.Core.Game {
   [GlobalDependency(RegistrationMode.AsEverything)]
   public sealed class Calendar : ICalendar {
     public Event NewDay { get; } = new Event();
-    public int Day { get; private set; }
 
     /// <summary>The host's step to the next day.</summary>
-    public void AdvanceDay() {
-      Day++;
-      NewDay.Invoke();
-    }
+    public void AdvanceDay() => NewDay.Invoke();
   }
 }
 
@@ -109,8 +101,7 @@ namespace Mafi.Core.Entities.Priorities {
   public interface IEntityWithGeneralPriority { }
 
   public sealed class EntityGeneralPriorityProvider {
-    public readonly IEntity Entity;
-    public EntityGeneralPriorityProvider(IEntity entity) { Entity = entity; }
+    public EntityGeneralPriorityProvider(IEntity entity) { }
   }
 }
 
@@ -150,26 +141,14 @@ namespace Mafi.Core.Entities.Animations {
   }
 
   public sealed class AnimationStatesProvider {
-    public bool IsPaused { get; private set; } = true;
-    public Percent Speed { get; private set; }
+    public void Step(Percent speed, Percent offset) { }
 
-    public void Step(Percent speed, Percent offset) {
-      Speed = speed;
-      IsPaused = false;
-    }
+    public void Pause() { }
 
-    public void Pause() => IsPaused = true;
-
-    public static void Serialize(AnimationStatesProvider value, BlobWriter writer) {
-      if (writer.TryStartClassSerialization(value)) {
-        writer.EnqueueDataSerialization(value, (o, w) => w.WriteBool(((AnimationStatesProvider)o).IsPaused));
-      }
-    }
+    public static void Serialize(AnimationStatesProvider value, BlobWriter writer) => writer.TryStartClassSerialization(value);
 
     public static AnimationStatesProvider Deserialize(BlobReader reader) {
-      if (reader.TryStartClassDeserialization(out AnimationStatesProvider value)) {
-        reader.EnqueueDataDeserialization(value, (o, r) => ((AnimationStatesProvider)o).IsPaused = r.ReadBool());
-      }
+      reader.TryStartClassDeserialization(out AnimationStatesProvider value);
       return value;
     }
   }
@@ -306,11 +285,9 @@ namespace Mafi.Core.Entities {
   [GlobalDependency(RegistrationMode.AsSelf)]
   public sealed class EntityContext {
     public readonly IAssetTransactionManager AssetTransactionManager;
-    public readonly IProductsManager ProductsManager;
 
     public EntityContext(IAssetTransactionManager assetTransactionManager, IProductsManager productsManager) {
       AssetTransactionManager = assetTransactionManager;
-      ProductsManager = productsManager;
     }
   }
 
@@ -442,11 +419,9 @@ namespace Mafi.Core.Entities.Static {
 
   public abstract class LayoutEntity : Entity, ILayoutEntity {
     public new LayoutEntityProto Prototype { get => (LayoutEntityProto)base.Prototype; protected set => base.Prototype = value; }
-    public TileTransform Transform { get; private set; }
     public ImmutableArray<IoPort> Ports { get; private set; }
 
     protected LayoutEntity(EntityId id, LayoutEntityProto proto, TileTransform transform, EntityContext context) : base(id, proto, context) {
-      Transform = transform;
       Ports = proto.Layout.Ports.Select(p => new IoPort(p)).ToImmutableArray();
     }
 
@@ -456,13 +431,11 @@ namespace Mafi.Core.Entities.Static {
 
     protected override void SerializeData(BlobWriter writer) {
       base.SerializeData(writer);
-      writer.WriteGeneric(Transform);
       writer.WriteGeneric(Ports);
     }
 
     protected override void DeserializeData(BlobReader reader) {
       base.DeserializeData(reader);
-      Transform = reader.ReadGenericAs<TileTransform>();
       Ports = reader.ReadGenericAs<ImmutableArray<IoPort>>();
     }
   }

@@ -67,7 +67,6 @@ namespace Mafi.Core.Buildings.Farms {
     private readonly Dictionary<ProductProto, Quantity> m_received = new Dictionary<ProductProto, Quantity>();
     public new FarmProto Prototype => (FarmProto)base.Prototype;
     public FarmField Field { get; }
-    public int DaysPassed { get; private set; }
 
     public Farm(EntityId id, FarmProto proto, TileTransform transform, EntityContext context, ICalendar calendar, FarmPortProductResolver portProductResolver)
         : base(id, proto, transform, context) {
@@ -89,7 +88,7 @@ namespace Mafi.Core.Buildings.Farms {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void onNewDay() => DaysPassed++;
+    private void onNewDay() { }
   }
 
   public sealed class AnimalFarmProto : LayoutEntityProto, IProtoWithUpgrade {
@@ -97,7 +96,6 @@ namespace Mafi.Core.Buildings.Farms {
     public readonly int AnimalsCapacity;
     public readonly ImmutableArray<ProductProto> FoodProducts;
     public readonly ProductProto OutputProduct;
-    public readonly PartialQuantity OutputPerAnimalPerMonth;
     public TierData TierData { get; } = new TierData();
 
     public AnimalFarmProto(ID id, Str strings, EntityLayout layout, EntityCosts costs, Gfx graphics, VirtualProductProto animal, int animalsCapacity,
@@ -106,7 +104,6 @@ namespace Mafi.Core.Buildings.Farms {
       AnimalsCapacity = animalsCapacity;
       FoodProducts = foodProducts;
       OutputProduct = outputProduct;
-      OutputPerAnimalPerMonth = outputPerAnimalPerMonth;
     }
 
     public void SetNextTier(AnimalFarmProto next) => TierData.SetNextTier(this, next);
@@ -147,8 +144,7 @@ namespace Mafi.Core.Buildings.Farms {
   }
 
   public sealed class AnimalFarmSetSlaughterLimitCmd : InputCommand {
-    public readonly EntityId FarmId;
     public readonly int? SlaughterStep;
-    public AnimalFarmSetSlaughterLimitCmd(AnimalFarm farm, int? slaughterStep) { FarmId = farm.Id; SlaughterStep = slaughterStep; }
+    public AnimalFarmSetSlaughterLimitCmd(AnimalFarm farm, int? slaughterStep) { SlaughterStep = slaughterStep; }
   }
 }

@@ -9,7 +9,6 @@ namespace Mafi.Core.Input {
   public abstract class InputCommand {
     public bool IsProcessed { get; private set; }
     public bool HasError { get; private set; }
-    public string ErrorMessage { get; private set; }
 
     public void SetResultSuccess() {
       IsProcessed = true;
@@ -19,7 +18,6 @@ namespace Mafi.Core.Input {
     public void SetResultError(string message) {
       IsProcessed = true;
       HasError = true;
-      ErrorMessage = message;
     }
 
     protected virtual void SerializeData(BlobWriter writer) { }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mafi.Collections.ImmutableCollections;
-using Mafi.Core.Entities;
 using Mafi.Core.Ports.Io;
 using Mafi.Core.Prototypes;
 

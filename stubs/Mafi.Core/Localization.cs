@@ -3,43 +3,29 @@
 namespace Mafi.Localization {
 
   public readonly struct LocStr {
-    public readonly string Id;
     public readonly string TranslatedString;
-    public LocStr(string id, string translatedString) { Id = id; TranslatedString = translatedString; }
+    public LocStr(string id, string translatedString) { TranslatedString = translatedString; }
     public override string ToString() => TranslatedString;
   }
 
   public readonly struct LocStr1 {
-    public readonly string Id;
-    public readonly string TranslatedString;
-    public LocStr1(string id, string translatedString) { Id = id; TranslatedString = translatedString; }
+    public LocStr1(string id, string translatedString) { }
   }
 
   public readonly struct LocStr2 {
-    public readonly string Id;
-    public readonly string TranslatedString;
-    public LocStr2(string id, string translatedString) { Id = id; TranslatedString = translatedString; }
+    public LocStr2(string id, string translatedString) { }
   }
 
   public readonly struct LocStr3 {
-    public readonly string Id;
-    public readonly string TranslatedString;
-    public LocStr3(string id, string translatedString) { Id = id; TranslatedString = translatedString; }
+    public LocStr3(string id, string translatedString) { }
   }
 
   public readonly struct LocStr4 {
-    public readonly string Id;
-    public readonly string TranslatedString;
-    public LocStr4(string id, string translatedString) { Id = id; TranslatedString = translatedString; }
+    public LocStr4(string id, string translatedString) { }
   }
 
   public readonly struct LocStr1Plural {
-    public readonly string Id;
-    public readonly string TranslatedString;
-    public readonly string TranslatedPlural;
-    public LocStr1Plural(string id, string translatedString, string translatedPlural) {
-      Id = id; TranslatedString = translatedString; TranslatedPlural = translatedPlural;
-    }
+    public LocStr1Plural(string id, string translatedString, string translatedPlural) { }
   }
 
   public readonly struct LocStrFormatted {

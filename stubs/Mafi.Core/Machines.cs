@@ -1,13 +1,11 @@
 // Stand-in of the host game, so that the mod can run here: machines, recipes, their builders and
 // animation parameters.
 using System.Collections.Generic;
-using System.Linq;
 using Mafi.Collections.ImmutableCollections;
 using Mafi.Core.Entities;
 using Mafi.Core.Entities.Animations;
 using Mafi.Core.Entities.Static;
 using Mafi.Core.Entities.Static.Layout;
-using Mafi.Core.Factory.Recipes;
 using Mafi.Core.Mods;
 using Mafi.Core.Products;
 using Mafi.Core.Prototypes;
@@ -20,15 +18,7 @@ namespace Mafi.Core.Entities.Animations {
   }
 
   public sealed class AnimationParams {
-    public readonly string StateName;
-    public readonly Duration Period;
-    public readonly Percent SpeedMultiplier;
-
-    private AnimationParams(string stateName, Duration period, Percent speedMultiplier) {
-      StateName = stateName;
-      Period = period;
-      SpeedMultiplier = speedMultiplier;
-    }
+    private AnimationParams(string stateName, Duration period, Percent speedMultiplier) { }
 
     public static AnimationParams RepeatTimes(Duration period, int times, bool changeSpeedToFit, Percent speedMultiplier, Duration startOffset, string stateName) {
       return new AnimationParams(stateName, period, speedMultiplier);
@@ -50,14 +40,10 @@ namespace Mafi.Core.Factory.Machines {
 
     public new ID Id => new ID(base.Id.Value);
     public readonly Electricity ElectricityConsumed;
-    public readonly Computing ComputingConsumed;
-    public readonly ImmutableArray<AnimationParams> AnimationParams;
 
     public MachineProto(ID id, Str strings, EntityLayout layout, EntityCosts costs, Electricity electricityConsumed, Computing computingConsumed,
         ImmutableArray<AnimationParams> animationParams, Gfx graphics) : base(id, strings, layout, costs, graphics) {
       ElectricityConsumed = electricityConsumed;
-      ComputingConsumed = computingConsumed;
-      AnimationParams = animationParams;
     }
   }
 

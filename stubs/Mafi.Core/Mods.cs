@@ -1,6 +1,5 @@
 // Stand-in of the host game, so that the mod can run here: the mod interfaces, the manifest, the
 // mod's json settings and the registrator that the mod's data classes fill.
-using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json;

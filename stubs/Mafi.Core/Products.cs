@@ -31,18 +31,10 @@ namespace Mafi.Core.Products {
     public ProductQuantity WithQuantity(Quantity quantity) => new ProductQuantity(this, quantity);
 
     public class Gfx {
-      public readonly Option<string> AssetPath;
       public readonly Option<string> IconPath;
-      public readonly ColorRgba MeshColor;
-      public readonly ColorRgba UpImageColor;
-      public readonly ColorRgba DownImageColor;
 
       public Gfx(Option<string> assetPath, Option<string> spritePath, ColorRgba meshColor = default, ColorRgba upImageColor = default, ColorRgba downImageColor = default) {
-        AssetPath = assetPath;
         IconPath = spritePath;
-        MeshColor = meshColor;
-        UpImageColor = upImageColor;
-        DownImageColor = downImageColor;
       }
     }
   }
@@ -50,73 +42,43 @@ namespace Mafi.Core.Products {
   public enum CountableProductStackingMode { }
 
   public sealed class CountableProductProto : ProductProto {
-    public readonly Quantity MaxQuantityPerTransportedProduct;
-    public readonly bool IsTransportable;
-
     public CountableProductProto(ID id, Str strings, Quantity maxQuantityPerTransportedProduct, bool isStorable, Gfx graphics,
         int sortingPriority = 0, bool isWaste = false, bool canBeOwnedByQuest = false, bool isLink = false,
         ProductProto.ID? bulkId = null, PartialQuantity? unitVolume = null, IEnumerable<Tag> tags = null) : base(id, strings, graphics) {
-      MaxQuantityPerTransportedProduct = maxQuantityPerTransportedProduct;
       IsStorable = isStorable;
       IsWaste = isWaste;
-      IsTransportable = true;
     }
 
     public CountableProductProto(ID id, Str strings, Gfx graphics, Quantity? maxQuantityPerTransportedProduct = null, bool isTransportable = true)
-        : base(id, strings, graphics) {
-      MaxQuantityPerTransportedProduct = maxQuantityPerTransportedProduct ?? 1.Quantity();
-      IsTransportable = isTransportable;
-    }
+        : base(id, strings, graphics) { }
 
     public new sealed class Gfx : ProductProto.Gfx {
-      public readonly string PrefabPath;
-      public readonly ProductTextures Textures;
-
       public Gfx(string prefabPath, Option<string> customIconPath, CountableProductStackingMode stackingMode = default, bool useInstancedRendering = false, bool hideInUi = false)
-          : base(prefabPath, customIconPath) {
-        PrefabPath = prefabPath;
-      }
+          : base(prefabPath, customIconPath) { }
 
-      public Gfx(string iconPath, string prefabPath, ProductTextures textures) : base(prefabPath, iconPath) {
-        PrefabPath = prefabPath;
-        Textures = textures;
-      }
+      public Gfx(string iconPath, string prefabPath, ProductTextures textures) : base(prefabPath, iconPath) { }
     }
   }
 
   public sealed class LooseProductProto : ProductProto {
-    public readonly Quantity UnitVolume;
-
     public LooseProductProto(ID id, Str strings, bool isStorable, bool isDiscardable, Gfx gfx, bool canBeOwnedByQuest, bool isLink,
         bool isWaste, bool showExtraRemovalConfirmation, ProductProto.ID? bulkId, Quantity? maxTransportBundle, Quantity unitVolume)
         : base(id, strings, gfx) {
       IsStorable = isStorable;
       CanBeDiscarded = isDiscardable;
       IsWaste = isWaste;
-      UnitVolume = unitVolume;
     }
 
     public new sealed class Gfx : ProductProto.Gfx {
-      public readonly string PilePrefabPath;
-      public readonly string MaterialPath;
-
       public Gfx(string pilePrefabPath, string materialPath, bool useRoughPile, ColorRgba pileColor, string pileMaterialOverride, Option<string> customIconPath)
-          : base(pilePrefabPath, customIconPath, pileColor) {
-        PilePrefabPath = pilePrefabPath;
-        MaterialPath = materialPath;
-      }
+          : base(pilePrefabPath, customIconPath, pileColor) { }
     }
   }
 
   public sealed class FluidProductProto : ProductProto {
-    public ColorRgba Color { get; internal set; }
-    public ColorRgba TransportColor { get; internal set; }
-    public ColorRgba TransportAccentColor { get; internal set; }
-
     public FluidProductProto(ID id, Str strings, bool hasStone, bool hasIron, bool hasCopper, Gfx gfx, bool isWaste = false,
         Quantity? maxTransportBundle = null, IEnumerable<Tag> tags = null) : base(id, strings, gfx) {
       IsWaste = isWaste;
-      Color = gfx.MeshColor;
     }
 
     internal void SetFlags(bool isStorable, bool canBeDiscarded) {
@@ -163,10 +125,7 @@ namespace Mafi.Core.Products {
 
       public FluidProductProto BuildAndAdd() {
         var gfx = new ProductProto.Gfx(Option.None, m_iconPath, m_color, m_transportColor, m_transportAccentColor);
-        var proto = new FluidProductProto(m_id, Proto.CreateStr(m_id, NameText, m_description), false, false, false, gfx, m_isWaste) {
-          TransportColor = m_transportColor,
-          TransportAccentColor = m_transportAccentColor,
-        };
+        var proto = new FluidProductProto(m_id, Proto.CreateStr(m_id, NameText, m_description), false, false, false, gfx, m_isWaste);
         proto.SetFlags(m_isStorable, m_canBeDiscarded);
         return Registrator.PrototypesDb.Add(proto);
       }
@@ -190,12 +149,9 @@ namespace Mafi.Core.Products {
   public enum DestroyReason { Spoiled, Cleared }
 
   public sealed class ProductStats {
-    public readonly ProductProto Product;
     public Quantity StoredAvailableQuantity { get; private set; }
-    public Quantity TotalCreated { get; internal set; }
-    public Quantity TotalDestroyed { get; internal set; }
 
-    public ProductStats(ProductProto product) { Product = product; }
+    public ProductStats(ProductProto product) { }
 
     public void StoredAvailableQuantityChange(Quantity change, bool isIncrease) {
       StoredAvailableQuantity = isIncrease ? StoredAvailableQuantity + change : StoredAvailableQuantity - change;
@@ -231,8 +187,8 @@ namespace Mafi.Core.Products {
       return stats;
     }
 
-    public void ProductCreated(ProductProto product, Quantity quantity, CreateReason reason) => GetStatsFor(product).TotalCreated += quantity;
-    public void ProductDestroyed(ProductProto product, Quantity quantity, DestroyReason reason) => GetStatsFor(product).TotalDestroyed += quantity;
+    public void ProductCreated(ProductProto product, Quantity quantity, CreateReason reason) { }
+    public void ProductDestroyed(ProductProto product, Quantity quantity, DestroyReason reason) { }
   }
 }
 
@@ -273,8 +229,7 @@ namespace Mafi.Core.Population {
   using Mafi.Core.Products;
 
   public sealed class FoodCategoryProto : Proto {
-    public readonly bool HasHealthBenefit;
-    public FoodCategoryProto(ID id, Str strings, bool hasHealthBenefit) : base(id, strings) { HasHealthBenefit = hasHealthBenefit; }
+    public FoodCategoryProto(ID id, Str strings, bool hasHealthBenefit) : base(id, strings) { }
   }
 
   public sealed class FoodProto : Proto {

@@ -23,8 +23,7 @@ namespace Mafi.Core.Prototypes {
 
     public readonly struct Str {
       public readonly LocStr Name;
-      public readonly LocStr DescShort;
-      public Str(LocStr name, LocStr descShort) { Name = name; DescShort = descShort; }
+      public Str(LocStr name, LocStr descShort) { Name = name; }
     }
 
     public static Str CreateStr(ID id, string name, string descShort = null, string translationComment = "") {
@@ -150,13 +149,11 @@ namespace Mafi.Core.Entities {
     public readonly ImmutableArray<ProductQuantity> Price;
     public readonly int Workers;
     public readonly MaintenanceCosts Maintenance;
-    public readonly int DefaultPriority;
 
     public EntityCosts(ImmutableArray<ProductQuantity> price, int workers, MaintenanceCosts maintenance, int defaultPriority) {
       Price = price;
       Workers = workers;
       Maintenance = maintenance;
-      DefaultPriority = defaultPriority;
     }
   }
 }

@@ -37,18 +37,12 @@ namespace Mafi.Core.World.QuickTrade {
   public sealed class QuickTradePairProto : Proto {
     public readonly ProductQuantity ProductToBuy;
     public readonly ProductQuantity ProductToPayWith;
-    public readonly Upoints UpointsPerTrade;
-    public readonly int MaxStepsPerLevel;
-    public readonly Duration CooldownPerStep;
 
     public QuickTradePairProto(ID id, ProductQuantity productToBuy, ProductQuantity productToPayWith, Upoints upointsPerTrade, int maxStepsPerLevel,
         int minReputationRequired, int tradesPerStep, Duration cooldownPerStep, Percent costMultiplierPerStep, Percent profitMultiplier, bool ignoreTradeMultipliers)
         : base(id, CreateStr(id, id.Value)) {
       ProductToBuy = productToBuy;
       ProductToPayWith = productToPayWith;
-      UpointsPerTrade = upointsPerTrade;
-      MaxStepsPerLevel = maxStepsPerLevel;
-      CooldownPerStep = cooldownPerStep;
     }
   }
 

@@ -2,7 +2,6 @@
 // makes the game object of a built entity.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Mafi.Core.Entities;
 using Mafi.Core.Entities.Static;
 using UnityEngine;
 
@@ -44,9 +43,7 @@ namespace Mafi.Unity {
 namespace Mafi.Unity.Entities {
 
   /// <summary>The behaviour on the game object of an entity.</summary>
-  public class EntityMb : MonoBehaviour {
-    public IEntity Entity { get; internal set; }
-  }
+  public class EntityMb : MonoBehaviour { }
 }
 
 namespace Mafi.Unity.Entities.Static {
@@ -63,7 +60,6 @@ namespace Mafi.Unity.Entities.Static {
       }
       var gameObject = new GameObject(entity.Prototype.Id.Value);
       var mb = gameObject.AddComponent<Mafi.Unity.Entities.EntityMb>();
-      mb.Entity = entity;
       m_created[entity] = mb;
       return mb;
     }

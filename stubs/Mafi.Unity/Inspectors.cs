@@ -6,9 +6,7 @@ using Mafi.Core.Buildings.Farms;
 using Mafi.Core.Entities;
 using Mafi.Core.Input;
 using Mafi.Localization;
-using Mafi.Unity.Ui;
 using Mafi.Unity.Ui.Inspectors;
-using Mafi.Unity.Ui.Library;
 using Mafi.Unity.UiToolkit.Component;
 using Mafi.Unity.UiToolkit.Library;
 

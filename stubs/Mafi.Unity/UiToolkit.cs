@@ -25,7 +25,6 @@ namespace Mafi.Unity.UiToolkit.Component {
     public bool IsEnabled { get; internal set; } = true;
     public bool IsSelected { get; internal set; }
     public bool IsToggleable { get; internal set; }
-    public LocStrFormatted TooltipText { get; internal set; }
 
     public void Add(UiComponent child) => m_children.Add(child);
 
@@ -51,7 +50,7 @@ namespace Mafi.Unity.UiToolkit.Component {
   }
 
   public static class UiComponentExtensions {
-    public static T Tooltip<T>(this T c, LocStrFormatted tooltip) where T : UiComponent { c.TooltipText = tooltip; return c; }
+    public static T Tooltip<T>(this T c, LocStrFormatted tooltip) where T : UiComponent => c;
     public static T OnClick<T>(this T c, Action onClick) where T : UiComponent { c.OnClickAction = onClick; return c; }
     public static T Visible<T>(this T c, bool isVisible) where T : UiComponent { c.IsVisible = isVisible; return c; }
     public static T Compact<T>(this T c) where T : UiComponent => c;
@@ -91,18 +90,15 @@ namespace Mafi.Unity.UiToolkit.Component {
   }
 
   public class ButtonText : UiComponent {
-    public readonly LocStrFormatted Text;
-    public ButtonText(LocStrFormatted text) { Text = text; }
+    public ButtonText(LocStrFormatted text) { }
   }
 
   public class ButtonIcon : UiComponent {
-    public readonly string IconPath;
-    public ButtonIcon(string iconPath, LocStrFormatted? text = null) { IconPath = iconPath; }
+    public ButtonIcon(string iconPath, LocStrFormatted? text = null) { }
   }
 
   public class ButtonIconText : ButtonIcon {
-    public readonly LocStrFormatted Text;
-    public ButtonIconText(string iconPath, LocStrFormatted text) : base(iconPath, text) { Text = text; }
+    public ButtonIconText(string iconPath, LocStrFormatted text) : base(iconPath, text) { }
   }
 
   public class VerticalDivider : UiComponent { }
@@ -114,24 +110,15 @@ namespace Mafi.Unity.UiToolkit.Component {
 
   public class Toggle : UiComponent {
     private Action<bool> m_onValueChanged;
-    public bool IsOn { get; private set; }
-    public LocStrFormatted LabelText { get; private set; }
 
-    public Toggle(bool isOn = false) { IsOn = isOn; }
+    public Toggle(bool isOn = false) { }
 
-    public Toggle Label(LocStrFormatted label) { LabelText = label; return this; }
+    public Toggle Label(LocStrFormatted label) => this;
     public Toggle OnValueChanged(Action<bool> onValueChanged) { m_onValueChanged = onValueChanged; return this; }
-
-    public Toggle ObserveValue(Func<bool> isOn) {
-      AddObserver(() => IsOn = isOn());
-      return this;
-    }
+    public Toggle ObserveValue(Func<bool> isOn) => this;
 
     /// <summary>The player's change of the toggle.</summary>
-    public void SetValueByPlayer(bool isOn) {
-      IsOn = isOn;
-      m_onValueChanged?.Invoke(isOn);
-    }
+    public void SetValueByPlayer(bool isOn) => m_onValueChanged?.Invoke(isOn);
   }
 }
 
@@ -151,27 +138,19 @@ namespace Mafi.Unity.UiToolkit.Library {
   public class Panel : Column { }
 
   public class PanelWithHeader : Panel {
-    public LocStrFormatted TitleText { get; private set; }
-    public PanelWithHeader Title(LocStrFormatted title, LocStrFormatted tooltip) { TitleText = title; return this; }
+    public PanelWithHeader Title(LocStrFormatted title, LocStrFormatted tooltip) => this;
   }
 
   public class BufferSlider : UiComponent {
-    private readonly Func<int, LocStrFormatted> m_label;
     private Action<int> m_onValueChanged;
-    public readonly int StepsCount;
     public int Step { get; private set; }
-    public Quantity Max { get; private set; }
-    public string ProductIconPath { get; private set; }
 
-    public BufferSlider(bool showLabel, bool showValue, bool isInteractive, Func<int, LocStrFormatted> label, int stepsCount, Func<int, LocStrFormatted> tooltip = null) {
-      m_label = label;
-      StepsCount = stepsCount;
-    }
+    public BufferSlider(bool showLabel, bool showValue, bool isInteractive, Func<int, LocStrFormatted> label, int stepsCount, Func<int, LocStrFormatted> tooltip = null) { }
 
     public BufferSlider StyleAsSoilFertility() => this;
-    public BufferSlider ProductIcon(string iconPath) { ProductIconPath = iconPath; return this; }
+    public BufferSlider ProductIcon(string iconPath) => this;
     public BufferSlider OnValueChanged(Action<int> onValueChanged) { m_onValueChanged = onValueChanged; return this; }
-    public BufferSlider Value(int step, Quantity max) { Step = step; Max = max; return this; }
+    public BufferSlider Value(int step, Quantity max) { Step = step; return this; }
 
     /// <summary>The player's move of the slider.</summary>
     public void SetStepByPlayer(int step) {
@@ -183,7 +162,6 @@ namespace Mafi.Unity.UiToolkit.Library {
   /// <summary>A bar of a stored quantity against a capacity, with a column of sliders under it.</summary>
   public class BufferWithSlider : UiComponent {
     private readonly Column m_slidersColumn = new Column();
-    public LocStrFormatted ProductNameText { get; private set; }
     public Quantity Quantity { get; private set; }
     public Quantity Capacity { get; private set; }
 
@@ -191,7 +169,7 @@ namespace Mafi.Unity.UiToolkit.Library {
       Add(m_slidersColumn);
     }
 
-    public BufferWithSlider ProductName(LocStrFormatted name) { ProductNameText = name; return this; }
+    public BufferWithSlider ProductName(LocStrFormatted name) => this;
     public BufferWithSlider Values(Quantity quantity, Quantity capacity) { Quantity = quantity; Capacity = capacity; return this; }
     public BufferWithSlider Values(int quantity, int capacity) => Values(new Quantity(quantity), new Quantity(capacity));
 
