@@ -44,17 +44,10 @@ namespace Mafi {
     public static T? AsNullable<T>(this T value) where T : struct => value;
   }
 
-  public readonly struct ColorRgba : IEquatable<ColorRgba> {
-    public readonly byte R, G, B, A;
+  public readonly struct ColorRgba {
     public static readonly ColorRgba Empty = default;
-    public ColorRgba(int rgb, int a = 255) {
-      R = (byte)(rgb >> 16); G = (byte)(rgb >> 8); B = (byte)rgb; A = (byte)a;
-    }
+    public ColorRgba(int rgb, int a = 255) { }
     public static explicit operator ColorRgba(int rgb) => new ColorRgba(rgb);
-    public int Rgb => (R << 16) | (G << 8) | B;
-    public bool Equals(ColorRgba other) => R == other.R && G == other.G && B == other.B && A == other.A;
-    public override bool Equals(object obj) => obj is ColorRgba c && Equals(c);
-    public override int GetHashCode() => (Rgb << 8) | A;
   }
 
   /// <summary>Number with a fraction; here plainly backed by a double.</summary>
@@ -169,7 +162,7 @@ namespace Mafi {
   }
 
   /// <summary>Simulation time; a second is 10 ticks and a key frame is one tick.</summary>
-  public readonly struct Duration : IEquatable<Duration> {
+  public readonly struct Duration {
     public const int TICKS_PER_SECOND = 10;
     public readonly int Ticks;
     public Duration(int ticks) { Ticks = ticks; }
@@ -177,18 +170,12 @@ namespace Mafi {
     public Fix32 Seconds => Fix32.FromInt(Ticks) / TICKS_PER_SECOND;
     public static Duration operator +(Duration a, Duration b) => new Duration(a.Ticks + b.Ticks);
     public static Duration operator -(Duration a, Duration b) => new Duration(a.Ticks - b.Ticks);
-    public bool Equals(Duration other) => Ticks == other.Ticks;
-    public override bool Equals(object obj) => obj is Duration d && Equals(d);
-    public override int GetHashCode() => Ticks;
   }
 
   /// <summary>Unity points, the settlements' currency of happiness.</summary>
-  public readonly struct Upoints : IEquatable<Upoints> {
+  public readonly struct Upoints {
     public readonly Fix32 Value;
     public Upoints(Fix32 value) { Value = value; }
-    public bool Equals(Upoints other) => Value == other.Value;
-    public override bool Equals(object obj) => obj is Upoints u && Equals(u);
-    public override int GetHashCode() => Value.GetHashCode();
   }
 
   public readonly record struct Electricity(int Kw);

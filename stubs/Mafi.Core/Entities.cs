@@ -286,7 +286,7 @@ namespace Mafi.Core.Entities {
   public sealed class EntityContext {
     public readonly IAssetTransactionManager AssetTransactionManager;
 
-    public EntityContext(IAssetTransactionManager assetTransactionManager, IProductsManager productsManager) {
+    public EntityContext(IAssetTransactionManager assetTransactionManager) {
       AssetTransactionManager = assetTransactionManager;
     }
   }

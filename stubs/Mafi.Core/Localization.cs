@@ -4,29 +4,19 @@ namespace Mafi.Localization {
 
   public readonly struct LocStr {
     public readonly string TranslatedString;
-    public LocStr(string id, string translatedString) { TranslatedString = translatedString; }
+    public LocStr(string translatedString) { TranslatedString = translatedString; }
     public override string ToString() => TranslatedString;
   }
 
-  public readonly struct LocStr1 {
-    public LocStr1(string id, string translatedString) { }
-  }
+  public readonly struct LocStr1 { }
 
-  public readonly struct LocStr2 {
-    public LocStr2(string id, string translatedString) { }
-  }
+  public readonly struct LocStr2 { }
 
-  public readonly struct LocStr3 {
-    public LocStr3(string id, string translatedString) { }
-  }
+  public readonly struct LocStr3 { }
 
-  public readonly struct LocStr4 {
-    public LocStr4(string id, string translatedString) { }
-  }
+  public readonly struct LocStr4 { }
 
-  public readonly struct LocStr1Plural {
-    public LocStr1Plural(string id, string translatedString, string translatedPlural) { }
-  }
+  public readonly struct LocStr1Plural { }
 
   public readonly struct LocStrFormatted {
     public static readonly LocStrFormatted Empty = new LocStrFormatted("");
@@ -47,12 +37,12 @@ namespace Mafi.Localization {
 
     public static void SetCurrentLanguage(string cultureInfoId) => CurrentLangInfo = new LangInfo(cultureInfoId);
 
-    public static LocStr GetLocalizedString0Arg(string id, string enUs, string comment) => new LocStr(id, enUs);
-    public static LocStr1 GetLocalizedString1Arg(string id, string enUs, string comment) => new LocStr1(id, enUs);
-    public static LocStr1Plural GetLocalizedString1Arg(string id, string enUs, string plural, string comment) => new LocStr1Plural(id, enUs, plural);
-    public static LocStr2 GetLocalizedString2Arg(string id, string enUs, string comment) => new LocStr2(id, enUs);
-    public static LocStr3 GetLocalizedString3Arg(string id, string enUs, string comment) => new LocStr3(id, enUs);
-    public static LocStr4 GetLocalizedString4Arg(string id, string enUs, string comment) => new LocStr4(id, enUs);
+    public static LocStr GetLocalizedString0Arg(string id, string enUs, string comment) => new LocStr(enUs);
+    public static LocStr1 GetLocalizedString1Arg(string id, string enUs, string comment) => default;
+    public static LocStr1Plural GetLocalizedString1Arg(string id, string enUs, string plural, string comment) => default;
+    public static LocStr2 GetLocalizedString2Arg(string id, string enUs, string comment) => default;
+    public static LocStr3 GetLocalizedString3Arg(string id, string enUs, string comment) => default;
+    public static LocStr4 GetLocalizedString4Arg(string id, string enUs, string comment) => default;
   }
 
   public static class LocalizationExtensions {
@@ -66,17 +56,17 @@ namespace Mafi.Core {
 
   /// <summary>The host's own strings that the mod shows.</summary>
   public static class Tr {
-    public static readonly LocStr EntityStatus__AnimalFarm_NoFood = new LocStr("EntityStatus__AnimalFarm_NoFood", "No food");
-    public static readonly LocStr EntityStatus__Farm_NoWater = new LocStr("EntityStatus__Farm_NoWater", "No water");
-    public static readonly LocStr EntityStatus__AnimalFarm_NoAnimals = new LocStr("EntityStatus__AnimalFarm_NoAnimals", "No animals");
-    public static readonly LocStr AnimalFarm_AnimalsBornEst = new LocStr("AnimalFarm_AnimalsBornEst", "Animals born (estimate)");
-    public static readonly LocStr AnimalFarm_AddAnimals_Tooltip = new LocStr("AnimalFarm_AddAnimals_Tooltip", "Add animals");
-    public static readonly LocStr AnimalFarm_RemoveAnimals_Tooltip = new LocStr("AnimalFarm_RemoveAnimals_Tooltip", "Remove animals");
-    public static readonly LocStr AnimalFarm_RemoveAllAnimals = new LocStr("AnimalFarm_RemoveAllAnimals", "Remove all");
-    public static readonly LocStr AnimalFarm_PauseGrowth__Tooltip = new LocStr("AnimalFarm_PauseGrowth__Tooltip", "Pause growth");
-    public static readonly LocStr AnimalSlaughtering__Title = new LocStr("AnimalSlaughtering__Title", "Slaughtering");
-    public static readonly LocStr AnimalSlaughtering__Tooltip = new LocStr("AnimalSlaughtering__Tooltip", "Slaughter animals above the limit");
-    public static readonly LocStr AnimalFarm_Title = new LocStr("AnimalFarm_Title", "Animals");
-    public static readonly LocStr AnimalFarm_TitleTooltip = new LocStr("AnimalFarm_TitleTooltip", "Animals in the farm");
+    public static readonly LocStr EntityStatus__AnimalFarm_NoFood = new LocStr("No food");
+    public static readonly LocStr EntityStatus__Farm_NoWater = new LocStr("No water");
+    public static readonly LocStr EntityStatus__AnimalFarm_NoAnimals = new LocStr("No animals");
+    public static readonly LocStr AnimalFarm_AnimalsBornEst = new LocStr("Animals born (estimate)");
+    public static readonly LocStr AnimalFarm_AddAnimals_Tooltip = new LocStr("Add animals");
+    public static readonly LocStr AnimalFarm_RemoveAnimals_Tooltip = new LocStr("Remove animals");
+    public static readonly LocStr AnimalFarm_RemoveAllAnimals = new LocStr("Remove all");
+    public static readonly LocStr AnimalFarm_PauseGrowth__Tooltip = new LocStr("Pause growth");
+    public static readonly LocStr AnimalSlaughtering__Title = new LocStr("Slaughtering");
+    public static readonly LocStr AnimalSlaughtering__Tooltip = new LocStr("Slaughter animals above the limit");
+    public static readonly LocStr AnimalFarm_Title = new LocStr("Animals");
+    public static readonly LocStr AnimalFarm_TitleTooltip = new LocStr("Animals in the farm");
   }
 }

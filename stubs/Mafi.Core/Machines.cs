@@ -18,14 +18,14 @@ namespace Mafi.Core.Entities.Animations {
   }
 
   public sealed class AnimationParams {
-    private AnimationParams(string stateName, Duration period, Percent speedMultiplier) { }
+    private AnimationParams() { }
 
     public static AnimationParams RepeatTimes(Duration period, int times, bool changeSpeedToFit, Percent speedMultiplier, Duration startOffset, string stateName) {
-      return new AnimationParams(stateName, period, speedMultiplier);
+      return new AnimationParams();
     }
 
     public static AnimationParams PlayOnceAndPauseAt(Duration period, AnimationWithPauseParams.Mode mode, Duration pauseAt, Duration startOffset, Percent speedMultiplier, string stateName) {
-      return new AnimationParams(stateName, period, speedMultiplier);
+      return new AnimationParams();
     }
   }
 }
@@ -41,8 +41,8 @@ namespace Mafi.Core.Factory.Machines {
     public new ID Id => new ID(base.Id.Value);
     public readonly Electricity ElectricityConsumed;
 
-    public MachineProto(ID id, Str strings, EntityLayout layout, EntityCosts costs, Electricity electricityConsumed, Computing computingConsumed,
-        ImmutableArray<AnimationParams> animationParams, Gfx graphics) : base(id, strings, layout, costs, graphics) {
+    public MachineProto(ID id, Str strings, EntityLayout layout, EntityCosts costs, Electricity electricityConsumed, Gfx graphics)
+        : base(id, strings, layout, costs, graphics) {
       ElectricityConsumed = electricityConsumed;
     }
   }
@@ -60,35 +60,31 @@ namespace Mafi.Core.Factory.Machines {
 
     public sealed class State : ProtoBuilderState<State> {
       private readonly MachineProto.ID m_id;
-      private string m_description = "";
       private EntityCostsTpl m_costs;
       private Electricity m_electricity;
-      private Computing m_computing;
       private Proto.ID[] m_categories = new Proto.ID[0];
       private string[] m_layout;
       private string m_prefabPath;
       private Option<string> m_iconPath;
-      private readonly List<AnimationParams> m_animations = new List<AnimationParams>();
 
-      internal State(ProtoRegistrator registrator, string name, MachineProto.ID id) : base(registrator, new LocStr(id.Value + "__name", name)) {
+      internal State(ProtoRegistrator registrator, string name, MachineProto.ID id) : base(registrator, new LocStr(name)) {
         m_id = id;
       }
 
-      public State Description(string shortDescription, string description) { m_description = description; return this; }
+      public State Description(string shortDescription, string description) => this;
       public State SetCost(EntityCostsTpl costs, bool useDefaultPriority = true) { m_costs = costs; return this; }
       public State SetElectricityConsumption(Electricity electricity) { m_electricity = electricity; return this; }
-      public State SetComputingConsumption(Computing computing) { m_computing = computing; return this; }
+      public State SetComputingConsumption(Computing computing) => this;
       public State SetCategories(params Proto.ID[] categories) { m_categories = categories; return this; }
       public State SetLayout(params string[] layout) { m_layout = layout; return this; }
       public State SetPrefabPath(string path) { m_prefabPath = path; return this; }
       public State SetCustomIconPath(string path) { m_iconPath = path; return this; }
-      public State SetAnimationParams(AnimationParams animation) { m_animations.Add(animation); return this; }
+      public State SetAnimationParams(AnimationParams animation) => this;
 
       public MachineProto BuildAndAdd() {
         var layout = Registrator.LayoutParser.ParseLayoutOrThrow(new EntityLayoutParams(), m_layout);
         var gfx = new LayoutEntityProto.Gfx(m_prefabPath, customIconPath: m_iconPath, categories: Registrator.GetCategoriesProtos(m_categories));
-        var proto = new MachineProto(m_id, Proto.CreateStr(m_id, NameText, m_description), layout, m_costs.MapToEntityCosts(Registrator),
-          m_electricity, m_computing, m_animations.ToImmutableArray(), gfx);
+        var proto = new MachineProto(m_id, Proto.CreateStr(m_id, NameText), layout, m_costs.MapToEntityCosts(Registrator), m_electricity, gfx);
         return Registrator.PrototypesDb.Add(proto);
       }
     }
@@ -137,7 +133,7 @@ namespace Mafi.Core.Factory.Recipes {
       private readonly List<RecipeProto.Part> m_outputs = new List<RecipeProto.Part>();
       private Duration m_duration;
 
-      internal State(ProtoRegistrator registrator, string name, RecipeProto.ID id, MachineProto machine) : base(registrator, new LocStr(id.Value + "__name", name)) {
+      internal State(ProtoRegistrator registrator, string name, RecipeProto.ID id, MachineProto machine) : base(registrator, new LocStr(name)) {
         m_id = id;
         m_machine = machine;
       }

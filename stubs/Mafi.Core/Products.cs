@@ -71,7 +71,7 @@ namespace Mafi.Core.Products {
 
     public new sealed class Gfx : ProductProto.Gfx {
       public Gfx(string pilePrefabPath, string materialPath, bool useRoughPile, ColorRgba pileColor, string pileMaterialOverride, Option<string> customIconPath)
-          : base(pilePrefabPath, customIconPath, pileColor) { }
+          : base(pilePrefabPath, customIconPath) { }
     }
   }
 
@@ -100,32 +100,27 @@ namespace Mafi.Core.Products {
 
     public sealed class State : ProtoBuilderState<State> {
       private readonly ProductProto.ID m_id;
-      private readonly string m_description;
       private bool m_isStorable = true;
       private bool m_canBeDiscarded = true;
       private bool m_isWaste;
-      private ColorRgba m_color;
-      private ColorRgba m_transportColor;
-      private ColorRgba m_transportAccentColor;
       private Option<string> m_iconPath;
 
       internal State(ProtoRegistrator registrator, string name, ProductProto.ID id, string description)
-          : base(registrator, new LocStr(id.Value + "__name", name)) {
+          : base(registrator, new LocStr(name)) {
         m_id = id;
-        m_description = description;
       }
 
       public State SetIsStorable(bool value) { m_isStorable = value; return this; }
       public State SetCanBeDiscarded(bool value) { m_canBeDiscarded = value; return this; }
       public State SetIsWaste(bool value) { m_isWaste = value; return this; }
-      public State SetColor(ColorRgba color) { m_color = color; return this; }
-      public State SetTransportColor(ColorRgba color) { m_transportColor = color; return this; }
-      public State SetTransportAccentColor(ColorRgba color) { m_transportAccentColor = color; return this; }
+      public State SetColor(ColorRgba color) => this;
+      public State SetTransportColor(ColorRgba color) => this;
+      public State SetTransportAccentColor(ColorRgba color) => this;
       public State SetCustomIconPath(string path) { m_iconPath = path; return this; }
 
       public FluidProductProto BuildAndAdd() {
-        var gfx = new ProductProto.Gfx(Option.None, m_iconPath, m_color, m_transportColor, m_transportAccentColor);
-        var proto = new FluidProductProto(m_id, Proto.CreateStr(m_id, NameText, m_description), false, false, false, gfx, m_isWaste);
+        var gfx = new ProductProto.Gfx(Option.None, m_iconPath);
+        var proto = new FluidProductProto(m_id, Proto.CreateStr(m_id, NameText), false, false, false, gfx, m_isWaste);
         proto.SetFlags(m_isStorable, m_canBeDiscarded);
         return Registrator.PrototypesDb.Add(proto);
       }
@@ -146,12 +141,10 @@ namespace Mafi.Core.Products {
 
   public enum CreateReason { ManualProduction }
 
-  public enum DestroyReason { Spoiled, Cleared }
+  public enum DestroyReason { Spoiled }
 
   public sealed class ProductStats {
     public Quantity StoredAvailableQuantity { get; private set; }
-
-    public ProductStats(ProductProto product) { }
 
     public void StoredAvailableQuantityChange(Quantity change, bool isIncrease) {
       StoredAvailableQuantity = isIncrease ? StoredAvailableQuantity + change : StoredAvailableQuantity - change;
@@ -181,7 +174,7 @@ namespace Mafi.Core.Products {
 
     public ProductStats GetStatsFor(ProductProto product) {
       if (!m_stats.TryGetValue(product, out ProductStats stats)) {
-        stats = new ProductStats(product);
+        stats = new ProductStats();
         m_stats.Add(product, stats);
       }
       return stats;
@@ -203,10 +196,7 @@ namespace Mafi.Core.Economy {
   /// <summary>The world's global storage: stored products are kept here by product.</summary>
   [GlobalDependency(RegistrationMode.AsEverything)]
   public sealed class AssetTransactionManager : IAssetTransactionManager {
-    private readonly IProductsManager m_productsManager;
     private readonly Dictionary<ProductProto, Quantity> m_stored = new Dictionary<ProductProto, Quantity>();
-
-    public AssetTransactionManager(IProductsManager productsManager) { m_productsManager = productsManager; }
 
     public Quantity GetStoredQuantity(ProductProto product) => m_stored.TryGetValue(product, out Quantity q) ? q : Quantity.Zero;
 
@@ -216,12 +206,7 @@ namespace Mafi.Core.Economy {
       }
     }
 
-    public void ClearAndDestroyBuffer(IProductBuffer buffer) {
-      Quantity cleared = buffer.Clear();
-      if (cleared.IsPositive) {
-        m_productsManager.ProductDestroyed(buffer.Product, cleared, DestroyReason.Cleared);
-      }
-    }
+    public void ClearAndDestroyBuffer(IProductBuffer buffer) => buffer.Clear();
   }
 }
 

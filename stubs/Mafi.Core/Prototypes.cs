@@ -23,11 +23,11 @@ namespace Mafi.Core.Prototypes {
 
     public readonly struct Str {
       public readonly LocStr Name;
-      public Str(LocStr name, LocStr descShort) { Name = name; }
+      public Str(LocStr name) { Name = name; }
     }
 
     public static Str CreateStr(ID id, string name, string descShort = null, string translationComment = "") {
-      return new Str(new LocStr(id.Value + "__name", name), new LocStr(id.Value + "__desc", descShort ?? ""));
+      return new Str(new LocStr(name));
     }
 
     private readonly List<IProtoParam> m_params = new List<IProtoParam>();
@@ -94,13 +94,11 @@ namespace Mafi.Core.Prototypes {
   public sealed class EntityCostsTpl {
     public readonly int ConstructionParts;
     public readonly int MaintenancePerMonth;
-    public readonly int Priority;
     public readonly int Workers;
 
-    public EntityCostsTpl(int constructionParts, int maintenancePerMonth, int priority, int workers) {
+    public EntityCostsTpl(int constructionParts, int maintenancePerMonth, int workers) {
       ConstructionParts = constructionParts;
       MaintenancePerMonth = maintenancePerMonth;
-      Priority = priority;
       Workers = workers;
     }
 
@@ -110,22 +108,21 @@ namespace Mafi.Core.Prototypes {
         ? ImmutableArray.Create(db.GetOrThrow<ProductProto>(Ids.Products.ConstructionParts).WithQuantity(ConstructionParts))
         : ImmutableArray<ProductQuantity>.Empty;
       var maintenance = new MaintenanceCosts(db.GetOrThrow<ProductProto>(Ids.Products.MaintenanceT1), MaintenancePerMonth.Quantity().AsPartial);
-      return new EntityCosts(price, Workers, maintenance, Priority);
+      return new EntityCosts(price, Workers, maintenance);
     }
 
     public sealed class Builder {
       private int m_constructionParts;
       private int m_maintenance;
-      private int m_priority;
       private int m_workers;
 
       public Builder CP(int count) { m_constructionParts = count; return this; }
       public Builder MaintenanceT1(int perMonth) { m_maintenance = perMonth; return this; }
-      public Builder Priority(int priority) { m_priority = priority; return this; }
+      public Builder Priority(int priority) => this;
       public Builder Workers(int workers) { m_workers = workers; return this; }
 
       public static implicit operator EntityCostsTpl(Builder builder) =>
-        new EntityCostsTpl(builder.m_constructionParts, builder.m_maintenance, builder.m_priority, builder.m_workers);
+        new EntityCostsTpl(builder.m_constructionParts, builder.m_maintenance, builder.m_workers);
     }
   }
 
@@ -150,7 +147,7 @@ namespace Mafi.Core.Entities {
     public readonly int Workers;
     public readonly MaintenanceCosts Maintenance;
 
-    public EntityCosts(ImmutableArray<ProductQuantity> price, int workers, MaintenanceCosts maintenance, int defaultPriority) {
+    public EntityCosts(ImmutableArray<ProductQuantity> price, int workers, MaintenanceCosts maintenance) {
       Price = price;
       Workers = workers;
       Maintenance = maintenance;
