@@ -51,7 +51,7 @@ namespace Mafi {
   }
 
   /// <summary>Number with a fraction; here plainly backed by a double.</summary>
-  public readonly struct Fix32 : IComparable<Fix32>, IEquatable<Fix32> {
+  public readonly struct Fix32 : IEquatable<Fix32> {
     private readonly double m_value;
     private Fix32(double value) { m_value = value; }
     public static readonly Fix32 Zero = new Fix32(0);
@@ -80,7 +80,6 @@ namespace Mafi {
     public static bool operator >=(Fix32 a, Fix32 b) => a.m_value >= b.m_value;
     public static bool operator ==(Fix32 a, Fix32 b) => a.m_value == b.m_value;
     public static bool operator !=(Fix32 a, Fix32 b) => a.m_value != b.m_value;
-    public int CompareTo(Fix32 other) => m_value.CompareTo(other.m_value);
     public bool Equals(Fix32 other) => m_value == other.m_value;
     public override bool Equals(object obj) => obj is Fix32 f && Equals(f);
     public override int GetHashCode() => m_value.GetHashCode();
@@ -109,7 +108,7 @@ namespace Mafi {
     public override int GetHashCode() => Fraction.GetHashCode();
   }
 
-  public readonly struct Quantity : IComparable<Quantity>, IEquatable<Quantity> {
+  public readonly struct Quantity : IEquatable<Quantity> {
     public readonly int Value;
     public Quantity(int value) { Value = value; }
     public static readonly Quantity Zero = new Quantity(0);
@@ -127,7 +126,6 @@ namespace Mafi {
     public static bool operator >=(Quantity a, Quantity b) => a.Value >= b.Value;
     public static bool operator ==(Quantity a, Quantity b) => a.Value == b.Value;
     public static bool operator !=(Quantity a, Quantity b) => a.Value != b.Value;
-    public int CompareTo(Quantity other) => Value.CompareTo(other.Value);
     public bool Equals(Quantity other) => Value == other.Value;
     public override bool Equals(object obj) => obj is Quantity q && Equals(q);
     public override int GetHashCode() => Value;
@@ -136,7 +134,7 @@ namespace Mafi {
     public static Quantity Deserialize(Serialization.BlobReader reader) => new Quantity(reader.ReadInt());
   }
 
-  public readonly struct PartialQuantity : IComparable<PartialQuantity>, IEquatable<PartialQuantity> {
+  public readonly struct PartialQuantity {
     public readonly Fix32 Value;
     public PartialQuantity(Fix32 value) { Value = value; }
     public static readonly PartialQuantity Zero = new PartialQuantity(Fix32.Zero);
@@ -153,10 +151,6 @@ namespace Mafi {
     public static bool operator >(PartialQuantity a, PartialQuantity b) => a.Value > b.Value;
     public static bool operator <=(PartialQuantity a, PartialQuantity b) => a.Value <= b.Value;
     public static bool operator >=(PartialQuantity a, PartialQuantity b) => a.Value >= b.Value;
-    public int CompareTo(PartialQuantity other) => Value.CompareTo(other.Value);
-    public bool Equals(PartialQuantity other) => Value == other.Value;
-    public override bool Equals(object obj) => obj is PartialQuantity q && Equals(q);
-    public override int GetHashCode() => Value.GetHashCode();
     public static void Serialize(PartialQuantity value, Serialization.BlobWriter writer) => writer.WriteDouble(value.Value.ToDouble());
     public static PartialQuantity Deserialize(Serialization.BlobReader reader) => new PartialQuantity(Fix32.FromDouble(reader.ReadDouble()));
   }
