@@ -45,8 +45,9 @@ namespace Mafi {
   }
 
   public readonly struct ColorRgba {
+    public readonly int Rgb, A;
     public static readonly ColorRgba Empty = default;
-    public ColorRgba(int rgb, int a = 255) { }
+    public ColorRgba(int rgb, int a = 255) { Rgb = rgb; A = a; }
     public static explicit operator ColorRgba(int rgb) => new ColorRgba(rgb);
   }
 

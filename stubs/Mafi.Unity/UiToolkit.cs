@@ -111,14 +111,22 @@ namespace Mafi.Unity.UiToolkit.Component {
   public class Toggle : UiComponent {
     private Action<bool> m_onValueChanged;
 
-    public Toggle(bool isOn = false) { }
+    public bool IsOn { get; private set; }
+
+    public Toggle(bool isOn = false) { IsOn = isOn; }
 
     public Toggle Label(LocStrFormatted label) => this;
     public Toggle OnValueChanged(Action<bool> onValueChanged) { m_onValueChanged = onValueChanged; return this; }
-    public Toggle ObserveValue(Func<bool> isOn) => this;
+    public Toggle ObserveValue(Func<bool> isOn) {
+      AddObserver(() => IsOn = isOn());
+      return this;
+    }
 
     /// <summary>The player's change of the toggle.</summary>
-    public void SetValueByPlayer(bool isOn) => m_onValueChanged?.Invoke(isOn);
+    public void SetValueByPlayer(bool isOn) {
+      IsOn = isOn;
+      m_onValueChanged?.Invoke(isOn);
+    }
   }
 }
 
