@@ -171,24 +171,36 @@ namespace LivestockAndAgricultureMOD.Tests {
     }
 
     [Fact]
-    public void A_saved_farm_loads_with_its_state_and_buffers_registered_again() {
+    public void A_saved_farm_loads_into_a_new_game_and_goes_on_working_there() {
       Farm farm = Build(ModIds.Buildings.FishFarmT1);
       farm.ToggleBaitUsage();
       Offer(farm, 'A', P(Ids.Products.AnimalFeed), 20);
       Days(12);
       var writer = new BlobWriter();
       Farm.Serialize(farm, writer);
-      var reader = new BlobReader(writer, m_loader.Resolver);
-      Farm loaded = Farm.Deserialize(reader);
-      reader.FinishLoading();
+      Farm loaded = null;
+      var game = ModTestHost.Load(gameWasLoaded: true, resolver => {
+        var reader = new BlobReader(writer, resolver);
+        loaded = Farm.Deserialize(reader);
+        reader.FinishLoading();
+        resolver.Resolve<EntitiesManager>().Add(loaded);
+      });
 
       Assert.NotSame(farm, loaded);
-      Assert.Equal((farm.Id, farm.Prototype, farm.CurrentState, true), (loaded.Id, loaded.Prototype, loaded.CurrentState, loaded.IsBaitEnabled));
+      Assert.Equal((farm.Id, farm.Prototype.Id, farm.CurrentState, true), (loaded.Id, loaded.Prototype.Id, loaded.CurrentState, loaded.IsBaitEnabled));
       Assert.Equal((3, 3, 14), (loaded.FishTypeAStock.Value, loaded.FishTypeBStock.Value, loaded.BaitInputBuffer.Quantity.Value));
-      var outputs = Get<ProductsManager>().AssetManager.GlobalOutputs;
+      var outputs = game.Resolver.Resolve<ProductsManager>().AssetManager.GlobalOutputs;
       Assert.Single(outputs, b => b == loaded.FishTypeABuffer);
       Assert.Single(outputs, b => b == loaded.FishTypeBBuffer);
       Assert.Equal(new[] { loaded.FishTypeABuffer, loaded.FishTypeBBuffer }, loaded.OutputBuffers.ToArray());
+
+      // Days of the new game: the loaded farm works there once a day, and the first game's farm does not.
+      game.Resolver.Resolve<SimLoop>().Update();
+      for (int i = 0; i < 10; i++) {
+        game.Resolver.Resolve<Calendar>().AdvanceDay();
+      }
+      Assert.Equal(Farm.State.Working, loaded.CurrentState);
+      Assert.Equal((6, 6, 3), (loaded.FishTypeAStock.Value, loaded.FishTypeBStock.Value, farm.FishTypeAStock.Value));
     }
 
     [Fact]

@@ -30,9 +30,10 @@ namespace Mafi.Core {
     public static EntityId Deserialize(BlobReader reader) => new EntityId(reader.ReadInt());
   }
 
-  /// <summary>Callbacks kept with their owners; an owner can remove its own callback again.</summary>
+  /// <summary>Callbacks kept with their owners; an owner can remove its own callback again. A save keeps them with their owners.</summary>
   public sealed class Event {
     private readonly List<(object Owner, Action Callback)> m_callbacks = new List<(object, Action)>();
+    internal IEnumerable<(object Owner, Action Callback)> Callbacks => m_callbacks;
     public void Add<T>(T owner, Action callback) where T : class => m_callbacks.Add((owner, callback));
     public void Remove<T>(T owner, Action callback) where T : class => m_callbacks.Remove((owner, callback));
     public void Invoke() {
@@ -365,21 +366,22 @@ namespace Mafi.Core.Entities {
       return entity != null;
     }
 
-    /// <summary>Builds an entity of the proto; its workers are there at once.</summary>
+    /// <summary>Builds an entity of the proto.</summary>
     public LayoutEntity Build(LayoutEntityProto proto) {
       Type entityType = AppDomain.CurrentDomain.GetAssemblies()
         .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return Type.EmptyTypes; } })
         .First(t => !t.IsAbstract && typeof(LayoutEntity).IsAssignableFrom(t)
           && t.GetConstructors().Any(c => c.GetParameters().Any(p => p.ParameterType == proto.GetType())));
       var entity = (LayoutEntity)m_resolver.Instantiate(entityType, new EntityId(System.Threading.Interlocked.Increment(ref s_lastId)), proto, new TileTransform(default));
-      if (entity is IEntityWithWorkers withWorkers) {
-        withWorkers.HasWorkersCached = true;
-      }
       Add(entity);
       return entity;
     }
 
+    /// <summary>Adds a built or loaded entity; its workers are there at once.</summary>
     public void Add(IEntity entity) {
+      if (entity is IEntityWithWorkers withWorkers) {
+        withWorkers.HasWorkersCached = true;
+      }
       m_entities.Add(entity);
       EntityAdded?.Invoke(entity);
     }
