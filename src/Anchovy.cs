@@ -32,7 +32,7 @@ namespace LivestockAndAgricultureMOD
                 Proto.CreateStr(Anchovy.Anchovies, ModTranslation.Get("Anchovies"), null, ModTranslation.Get("Anchovies")),
                 3.Quantity(),
                 true,
-                new CountableProductProto.Gfx("Assets/Base/Products/Countable/IronScrapPressed.prefab", "Assets/LivestockAndAgricultureMOD/Anchovy.png")
+                new CountableProductProto.Gfx("Assets/Base/Products/Countable/IronScrapPressed.prefab", "LivestockAndAgricultureMOD/Anchovy.png")
             ), false);
         }
     }

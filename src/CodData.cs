@@ -27,7 +27,7 @@ namespace LivestockAndAgricultureMOD
 
             CountableProductProto.Gfx gfx = new CountableProductProto.Gfx(
                 "Assets/Base/Products/Countable/IronScrapPressed.prefab",
-                "Assets/LivestockAndAgricultureMOD/Cod.png".SomeOption<string>(),
+                "LivestockAndAgricultureMOD/Cod.png".SomeOption<string>(),
                 default(CountableProductStackingMode));
 
             // Countable product reusing a base-game prefab for its 3D look, with an icon loaded

@@ -180,6 +180,12 @@ namespace LivestockAndAgricultureMOD
         /// </summary>
         public static void PatchGreenhousePorts(ProtosDb protosDb)
         {
+            // Runs once per game, so a save loaded later in the session does not get the per-id
+            // values of the game before it.
+            s_pestControlStates.Clear();
+            s_pesticideBuffer.Clear();
+            s_pesticideSliderStep.Clear();
+            s_pestLevels.Clear();
             // Resolve pesticide product by string ID here (now registered in ProductsRegister phase)
             s_pesticideProduct = protosDb.GetOrThrow<ProductProto>(ModIds.Products.Pesticide);
             // The resolver patch keeps its own copy, so both must be set here before any port

@@ -22,7 +22,7 @@ namespace LivestockAndAgricultureMOD
                 .SetColor((Mafi.ColorRgba)0xFFD700) // yellowish for fish oil
                 .SetTransportColor((Mafi.ColorRgba)0x808000) // olive transport color
                 .SetTransportAccentColor((Mafi.ColorRgba)0xC0C0C0) // lighter accent
-                .SetCustomIconPath("Assets/LivestockAndAgricultureMOD/FishOil.png")
+                .SetCustomIconPath("LivestockAndAgricultureMOD/FishOil.png")
                 .BuildAndAdd();
         }
     }

@@ -28,7 +28,7 @@ namespace LivestockAndAgricultureMOD
                 false,
                 Mafi.ColorRgba.Empty,
                 null,
-                (Mafi.Option<string>)"Assets/LivestockAndAgricultureMOD/FishScales.png");
+                (Mafi.Option<string>)"LivestockAndAgricultureMOD/FishScales.png");
 
             // Not storable but discardable, so surplus can be dumped rather than warehoused.
             var proto = new LooseProductProto(

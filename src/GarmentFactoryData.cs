@@ -36,7 +36,7 @@ namespace LivestockAndAgricultureMOD
 
             var machine = registrator.MachineProtoBuilder
             .Start(ModTranslation.Get("clothing factory"), ModIds.Buildings.GarmentFactory, "name of a machine")
-            .Description(ModTranslation.Get("clothing factory"), ModTranslation.Get("Make clothes with cowhide and iron"))
+            .Description(ModTranslation.Get("Make clothes with cowhide and iron"), ModTranslation.Get("clothing factory"))
             .SetCost(GetBaseMachineCost())
             .SetElectricityConsumption(1.Kw())
             .SetComputingConsumption(Computing.FromTFlops(0))
@@ -49,7 +49,7 @@ namespace LivestockAndAgricultureMOD
                 "   [3][3][3][3][3]   ",
                 "   [3][3][3][3][3]   ")
             .SetPrefabPath("Assets/Base/Machines/Electronics/LensMaker.prefab")
-            .SetCustomIconPath("Assets/LivestockAndAgricultureMOD/CowFZC.png")
+            .SetCustomIconPath("LivestockAndAgricultureMOD/CowFZC.png")
             .SetAnimationParams(
                 AnimationParams.RepeatTimes(
                     RobotAnimationPeriod,

@@ -183,17 +183,15 @@ namespace LivestockAndAgricultureMOD {
     }
     
     /// <summary>
-    /// Inputs are given letters from A upward and outputs from Z downward, so the two kinds do not
-    /// share names until together they use more than 26 letters.
+    /// Inputs are given letters from A upward and outputs from Z downward, skipping every letter
+    /// that a port of either kind already uses.
     /// </summary>
     private static char GetNextAvailablePortName(EntityLayout layout, IoPortType portType) {
       var usedNames = new System.Collections.Generic.HashSet<char>();
       foreach (var port in layout.Ports) {
-        // Names are only checked against ports of the same type, so an input and an output can end
-        // up with the same letter.
-        if (port.Type == portType) {
-          usedNames.Add(port.Name);
-        }
+        // Names are checked against ports of both types, so an input and an output never share a
+        // letter.
+        usedNames.Add(port.Name);
       }
       
       if (portType == IoPortType.Input) {

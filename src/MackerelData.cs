@@ -18,7 +18,7 @@ namespace LivestockAndAgricultureMOD {
       // Uses a base game pressed-scrap prefab as the item model, with the mod's own icon.
       var gfx = new CountableProductProto.Gfx(
         "Assets/Base/Products/Countable/IronScrapPressed.prefab",
-        "Assets/LivestockAndAgricultureMOD/Mackerel.png".SomeOption()
+        "LivestockAndAgricultureMOD/Mackerel.png".SomeOption()
       );
 
       registrator.PrototypesDb.Add(new CountableProductProto(

@@ -42,7 +42,7 @@ namespace LivestockAndAgricultureMOD
                     "   [3][3][3][3][3][3]   ",
                     "G@<[3][3][3][3][3][3]   "})
                 .SetPrefabPath("Assets/Base/Machines/Infrastructure/BricksMaker.prefab")
-                .SetCustomIconPath("Assets/LivestockAndAgricultureMOD/cattlebyproducts.png.png")
+                .SetCustomIconPath("LivestockAndAgricultureMOD/cattlebyproducts.png")
                 .BuildAndAdd();
 
             // One cycle: 10 cattle by-products in, 30 minced meat and 10 cowhide out every 60

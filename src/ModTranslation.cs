@@ -130,12 +130,10 @@ namespace LivestockAndAgricultureMOD {
     }
 
     private static string Unescape(string s) {
-      // Replacements run in order. An escaped backslash followed by n, as in \\n, turns into a
-      // backslash first and then into a newline.
-      return s.Replace("\\\"", "\"")
-              .Replace("\\\\", "\\")
-              .Replace("\\n", "\n")
-              .Replace("\\t", "\t");
+      // One pass over the escapes, so an escaped backslash followed by n, as in \\n, stays a
+      // backslash and an n.
+      return System.Text.RegularExpressions.Regex.Replace(s, @"\\([""\\nt])",
+          m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "t" ? "\t" : m.Groups[1].Value);
     }
 
     private static void AddRange(this Dictionary<string, string> dict, Dictionary<string, string> other) {

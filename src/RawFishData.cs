@@ -24,7 +24,7 @@ namespace LivestockAndAgricultureMOD
              var gfx = new CountableProductProto.Gfx
                 (
                    "Assets/Base/Products/Countable/IronScrapPressed.prefab",
-                    "Assets/LivestockAndAgricultureMOD/RawFish.png".SomeOption()
+                    "LivestockAndAgricultureMOD/RawFish.png".SomeOption()
                 );
 
             // The same RawFishIds.RawFish is passed to both the metadata and the product, so these

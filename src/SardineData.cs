@@ -24,7 +24,7 @@ namespace LivestockAndAgricultureMOD
              var gfx = new CountableProductProto.Gfx
                 (
                    "Assets/Base/Products/Countable/IronScrapPressed.prefab",
-                    "Assets/LivestockAndAgricultureMOD/Sardines.png".SomeOption()
+                    "LivestockAndAgricultureMOD/Sardines.png".SomeOption()
                 );
 
             // The same Sardine.Sardines ID is passed to both the metadata and the product, so

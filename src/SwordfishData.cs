@@ -24,7 +24,7 @@ namespace LivestockAndAgricultureMOD
              var gfx = new CountableProductProto.Gfx
                 (
                    "Assets/Base/Products/Countable/IronScrapPressed.prefab",
-                    "Assets/LivestockAndAgricultureMOD/Swordfish.png".SomeOption()
+                    "LivestockAndAgricultureMOD/Swordfish.png".SomeOption()
                 );
 
             // The same SwordfishIds.Swordfish is passed to both the metadata and the product, so

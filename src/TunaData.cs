@@ -24,7 +24,7 @@ namespace LivestockAndAgricultureMOD
              var gfx = new CountableProductProto.Gfx
                 (
                    "Assets/Base/Products/Countable/IronScrapPressed.prefab",
-                    "Assets/LivestockAndAgricultureMOD/Tuna.png".SomeOption()
+                    "LivestockAndAgricultureMOD/Tuna.png".SomeOption()
                 );
 
             // The same TunaIds.Tuna is passed to both the metadata and the product, so these two

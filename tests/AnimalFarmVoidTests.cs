@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using LivestockAndAgricultureMOD.Buildings;
 using Mafi.Core;
 using Mafi.Core.Buildings.Farms;
@@ -7,6 +9,7 @@ using Mafi.Core.Entities.Static;
 using Mafi.Core.Entities.Static.Layout;
 using Mafi.Core.Input;
 using Mafi.Core.Prototypes;
+using Mafi.Serialization;
 using Mafi.Unity.Ui;
 using Mafi.Unity.Ui.Library.Inspectors;
 using Mafi.Unity.UiToolkit.Component;
@@ -68,6 +71,13 @@ namespace LivestockAndAgricultureMOD.Tests {
         var cmd = schedule(m_farm.Id, count);
         Assert.Equal((true, false, capacity - 5), (cmd.IsProcessed, cmd.HasError, m_farm.AnimalsCount));
       }
+      // A command read back from a save or replay still names its farm and count.
+      var writer = new BlobWriter();
+      typeof(AddAnimalsFromVoidCmd).GetMethod("SerializeData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new AddAnimalsFromVoidCmd(m_farm.Id, 3), new object[] { writer });
+      var replayed = (AddAnimalsFromVoidCmd)RuntimeHelpers.GetUninitializedObject(typeof(AddAnimalsFromVoidCmd));
+      typeof(AddAnimalsFromVoidCmd).GetMethod("DeserializeData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(replayed, new object[] { new BlobReader(writer) });
+      m_scheduler.ScheduleInputCmd(replayed);
+      Assert.Equal((false, capacity - 2), (replayed.HasError, m_farm.AnimalsCount));
       schedule(m_farm.Id, 20);
       var full = schedule(m_farm.Id, 20);
       Assert.Equal((true, false, capacity), (full.IsProcessed, full.HasError, m_farm.AnimalsCount));

@@ -132,8 +132,10 @@ namespace LivestockAndAgricultureMOD.Tests {
       scheduler.ScheduleInputCmd(new FishFarmSetBaitProductCmd(farm.Id, advanced));
       Assert.Equal((advanced, 0, feedStored + 4), (farm.BaitInputBuffer.Product, farm.BaitInputBuffer.Quantity.Value, storage.GetStoredQuantity(feed).Value));
       int anchovies = farm.FishTypeAStock.Value;
+      var oldBuffer = farm.FishTypeABuffer;
       scheduler.ScheduleInputCmd(new FishFarmSetFishTypeCmd(farm.Id, P(Sardine.Sardines), FishFarmSetFishTypeCmd.FishOutputSlot.TypeA));
       Assert.Equal((P(Sardine.Sardines), 0, anchovies), (farm.FishTypeABuffer.Product, farm.FishTypeAStock.Value, storage.GetStoredQuantity(P(Anchovy.Anchovies)).Value));
+      Assert.DoesNotContain(oldBuffer, Get<ProductsManager>().AssetManager.GlobalOutputs);
 
       InputCommand[] errors = {
         new FishFarmToggleBaitCmd(new EntityId(-1)),

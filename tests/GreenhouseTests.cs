@@ -3,6 +3,7 @@ using Mafi;
 using Mafi.Base;
 using Mafi.Core.Buildings.Farms;
 using Mafi.Core.Entities;
+using Mafi.Core.Entities.Static;
 using Mafi.Core.Game;
 using Mafi.Core.Ports;
 using Mafi.Core.Ports.Io;
@@ -72,6 +73,17 @@ namespace LivestockAndAgricultureMOD.Tests {
       nextDay();
       Assert.True(m_toggle.IsSelected);
       Assert.Equal((39, 20), (m_stored.Quantity.Value, m_pests.Quantity.Value));
+
+      // A second save loaded in the same session starts its greenhouse of the same id from the defaults.
+      Farm again = null;
+      var next = ModTestHost.Load(true, resolver => {
+        again = (Farm)resolver.Instantiate(typeof(Farm), m_greenhouse.Id, resolver.Resolve<ProtosDb>().GetOrThrow<FarmProto>(new Proto.ID("GreenhouseT1")), new TileTransform(default));
+        resolver.Resolve<EntitiesManager>().Add(again);
+      });
+      var inspector = (FarmInspector)next.Resolver.Resolve<UiContext>().OpenInspector(again);
+      inspector.Refresh();
+      var bars = inspector.MainBody.OfType<Panel>().Single().Single().OfType<BufferWithSlider>().ToArray();
+      Assert.Equal((m_greenhouse.Id, false, 0, 0), (again.Id, inspector.TopRightButtons.OfType<ButtonIconText>().Single().IsSelected, bars[0].Quantity.Value, bars[1].Quantity.Value));
     }
 
     [Fact]

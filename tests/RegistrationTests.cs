@@ -40,7 +40,7 @@ namespace LivestockAndAgricultureMOD.Tests {
       foreach (var (id, icon) in new[] { (ModIds.Products.MilkFluid, "milk"), (FishOilId.FishOil, "FishOil") }) {
         var fluid = db.GetOrThrow<FluidProductProto>(id);
         Assert.Equal((true, false, false), (fluid.IsStorable, fluid.CanBeDiscarded, fluid.IsWaste));
-        Assert.Equal($"Assets/LivestockAndAgricultureMOD/{icon}.png", fluid.Graphics.IconPath.Value);
+        Assert.Equal($"LivestockAndAgricultureMOD/{icon}.png", fluid.Graphics.IconPath.Value);
       }
       var param = db.GetOrThrow<ProductProto>(ModIds.Products.AdvancedOrganicFertilizer).GetParam<FertilizerProductParam>().Value;
       Assert.Equal((3.Percent(), 150.Percent()), (param.FertilityPerQuantity, param.MaxFertility));
@@ -54,10 +54,10 @@ namespace LivestockAndAgricultureMOD.Tests {
         return $"{id}: {Ports(m)}, {Costs(m)}, {m.ElectricityConsumed.Kw} kW, {string.Join(" ", m.Graphics.Categories.Select(c => Short(c.Category.Id)))}, " +
           $"{m.Graphics.PrefabPath.Replace("Assets/Base/Machines/", "")}, {m.Graphics.CustomIconPath.Value}";
       }
-      Assert.Equal(@"Cannery: A#> B#> C~> D@> E#< F#< G~< H@<, 20 ConstructionParts 4 2, 100 kW, MachinesFood, Infrastructure/BricksMaker.prefab, Assets/LivestockAndAgricultureMOD/Cannery.png
+      Assert.Equal(@"Cannery: A#> B#> C~> D@> E#< F#< G~< H@<, 20 ConstructionParts 4 2, 100 kW, MachinesFood, Infrastructure/BricksMaker.prefab, LivestockAndAgricultureMOD/Cannery.png
 FuelRefinery: A@> B@> D@< E#<, 40 ConstructionParts 6 4, 200 kW, Production, Infrastructure/BricksMaker.prefab, LivestockAndAgricultureMOD/AFR.png
-Meatworks: A#> B#> C#> D#< E#< F~< G@<, 20 ConstructionParts 4 2, 1 kW, Waste_Solid MachinesFood, Infrastructure/BricksMaker.prefab, Assets/LivestockAndAgricultureMOD/cattlebyproducts.png.png
-GarmentFactory: A#> B#> C@> X#<, 6 ConstructionParts 1 3, 1 kW, Production_General, Electronics/LensMaker.prefab, Assets/LivestockAndAgricultureMOD/CowFZC.png".ReplaceLineEndings("\n"),
+Meatworks: A#> B#> C#> D#< E#< F~< G@<, 20 ConstructionParts 4 2, 1 kW, Waste_Solid MachinesFood, Infrastructure/BricksMaker.prefab, LivestockAndAgricultureMOD/cattlebyproducts.png
+GarmentFactory: A#> B#> C@> X#<, 6 ConstructionParts 1 3, 1 kW, Production_General, Electronics/LensMaker.prefab, LivestockAndAgricultureMOD/CowFZC.png".ReplaceLineEndings("\n"),
         string.Join("\n", new[] { "Cannery", "FuelRefinery", "Meatworks", "GarmentFactory" }.Select(machine)));
 
       string parts(RecipeProto r, bool inputs) => string.Join(" ", (inputs ? r.Inputs : r.Outputs).Select(p => $"{p.Quantity}{Short(p.Product.Id)}:{p.Ports}"));

@@ -107,6 +107,9 @@ namespace LivestockAndAgricultureMOD.Tests {
       Assert.Same(hostTexture, assets.GetSharedTexture("Base/Icon.png"));
       Assert.Same(hostTexture, assets.GetSharedSprite("Base/Icon.png").texture);
       Assert.Null(assets.GetSharedSprite("LivestockAndAgricultureMOD/Missing.png"));
+      // A product's icon is asked for by the path in its proto.
+      var cod = loader.ProtosDb.GetOrThrow<Mafi.Core.Products.ProductProto>(CodIds.Cod);
+      Assert.Equal("Cod_Icon", assets.GetSharedSprite(cod.Graphics.IconPath.Value).name);
     }
 
     [Fact]

@@ -28,6 +28,8 @@ public class AddAnimalsFromVoidCmd : InputCommand {
     
     protected override void DeserializeData(BlobReader reader) {
         base.DeserializeData(reader);
+        reader.SetField(this, nameof(AnimalFarmId), EntityId.Deserialize(reader));
+        reader.SetField(this, nameof(Count), reader.ReadInt());
     }
 }
 

@@ -47,7 +47,7 @@ namespace LivestockAndAgricultureMOD.Buildings
                     "   [3][3][3][3][3][3]   "
                 )
                 .SetPrefabPath("Assets/Base/Machines/Infrastructure/BricksMaker.prefab")
-                .SetCustomIconPath("Assets/LivestockAndAgricultureMOD/Cannery.png")
+                .SetCustomIconPath("LivestockAndAgricultureMOD/Cannery.png")
                 .BuildAndAdd();
         }
 

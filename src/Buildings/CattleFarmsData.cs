@@ -17,7 +17,7 @@ namespace LivestockAndAgricultureMOD.Buildings
     {
         public void RegisterData(ProtoRegistrator registrator)
         {
-            VirtualProductProto cow = AddAnimal(registrator, ModIds.Products.Cow, "Cow", "Assets/LivestockAndAgricultureMOD/Cow.png");
+            VirtualProductProto cow = AddAnimal(registrator, ModIds.Products.Cow, "Cow", "LivestockAndAgricultureMOD/Cow.png");
             AddFarm(registrator, ModIds.Buildings.CattleFarm, "Cattle Farm", cow, 100, ModIds.Products.CattleByproducts, '#', 3);
         }
 
@@ -45,7 +45,7 @@ namespace LivestockAndAgricultureMOD.Buildings
                 "   [2][2][2][2][2][2]   ");
             EntityCostsTpl costs = new EntityCostsTpl.Builder().CP(25).MaintenanceT1(1).Workers(4);
             var gfx = new LayoutEntityProto.Gfx("Assets/Base/Buildings/AnimalFarm.prefab",
-                customIconPath: "Assets/LivestockAndAgricultureMOD/" + animal.Id.Value + "Farm.png",
+                customIconPath: "LivestockAndAgricultureMOD/" + animal.Id.Value + "Farm.png",
                 categories: registrator.GetCategoriesProtos(Ids.ToolbarCategories.MachinesFood));
             var foods = ImmutableArray.Create(db.GetOrThrow<ProductProto>(Ids.Products.AnimalFeed),
                 db.GetOrThrow<ProductProto>(ModIds.Products.AdvancedAnimalFeed));

@@ -11,7 +11,7 @@ namespace LivestockAndAgricultureMOD.Buildings
         public void RegisterData(ProtoRegistrator registrator)
         {
             VirtualProductProto dairyCow = CattleFarmsData.AddAnimal(registrator, ModIds.Products.DairyCow, "Dairy Cow",
-                "Assets/LivestockAndAgricultureMOD/DairyCow.png");
+                "LivestockAndAgricultureMOD/DairyCow.png");
             CattleFarmsData.AddFarm(registrator, ModIds.Buildings.DairyCowFarm, "Dairy Cow Farm", dairyCow, 100, ModIds.Products.MilkFluid, '@', 6);
         }
     }

@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var anchovyStr = Proto.CreateStr(ModIds.Products.Anchovies, ModTranslation.Get("Anchovies"), null, ModTranslation.Get("Anchovies"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/Anchovy.png"; the file name is
+            // Resolves to "LivestockAndAgricultureMOD/Anchovy.png"; the file name is
             // singular while the id is plural.
             var anchoviesGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "Anchovy.png"
@@ -28,6 +28,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(anchovyProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

@@ -41,7 +41,7 @@ namespace LivestockAndAgricultureMOD.Products
             // Create the graphics configuration - reuse the iron scrap prefab
             var graphics = new CountableProductProto.Gfx(
                 "Assets/Base/Products/Countable/IronScrapPressed.prefab",
-                "Assets/LivestockAndAgricultureMOD/cattlebyproducts.png.png".SomeOption(),
+                "LivestockAndAgricultureMOD/cattlebyproducts.png".SomeOption(),
                 default(CountableProductStackingMode),
                 false,
                 false

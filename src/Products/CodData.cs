@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var codStr = Proto.CreateStr(ModIds.Products.Cod, ModTranslation.Get("Cod"), null, ModTranslation.Get("Cod"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/Cod.png".
+            // Resolves to "LivestockAndAgricultureMOD/Cod.png".
             var codGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "Cod.png"
             );
@@ -28,6 +28,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(codProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

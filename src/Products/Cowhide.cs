@@ -40,7 +40,7 @@ namespace LivestockAndAgricultureMOD.Products
             // Create the graphics configuration - reuse the iron scrap prefab
             var graphics = new CountableProductProto.Gfx(
                 "Assets/Base/Products/Countable/IronScrapPressed.prefab",
-                "Assets/LivestockAndAgricultureMOD/cowhide.png".SomeOption(),
+                "LivestockAndAgricultureMOD/cowhide.png".SomeOption(),
                 default(CountableProductStackingMode),
                 false,
                 false

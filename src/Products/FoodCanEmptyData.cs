@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var foodCanEmptyStr = Proto.CreateStr(FoodCanEmptyIds.FoodCanEmpty, ModTranslation.Get("FoodCanEmpty"), null, ModTranslation.Get("FoodCanEmpty"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/FoodCanEmpty.png".
+            // Resolves to "LivestockAndAgricultureMOD/FoodCanEmpty.png".
             var foodCanEmptyGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "FoodCanEmpty.png"
             );
@@ -27,6 +27,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(foodCanEmptyProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var foodCanFishStr = Proto.CreateStr(ModIds.Products.FoodCanFish, ModTranslation.Get("FoodCanFish"), null, ModTranslation.Get("FoodCanFish"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/FoodCanFish.png".
+            // Resolves to "LivestockAndAgricultureMOD/FoodCanFish.png".
             var foodCanFishGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "FoodCanFish.png"
             );
@@ -28,6 +28,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(foodCanFishProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var foodCanFruitStr = Proto.CreateStr(FoodCanFruitIds.FoodCanFruit, ModTranslation.Get("FoodCanFruit"), null, ModTranslation.Get("FoodCanFruit"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/FoodCanFruit.png".
+            // Resolves to "LivestockAndAgricultureMOD/FoodCanFruit.png".
             var foodCanFruitGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "FoodCanFruit.png"
             );
@@ -27,6 +27,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(foodCanFruitProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var foodCanPackStr = Proto.CreateStr(FoodCanPackId.FoodCanPack, ModTranslation.Get("FoodCanPack"), null, ModTranslation.Get("FoodCanPack"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/FoodCanPack.png".
+            // Resolves to "LivestockAndAgricultureMOD/FoodCanPack.png".
             var foodCanPackGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "FoodCanPack.png"
             );
@@ -27,6 +27,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(foodCanPackProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

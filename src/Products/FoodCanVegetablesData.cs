@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var foodCanVegetablesStr = Proto.CreateStr(FoodCanVegetablesId.FoodCanVegetables, ModTranslation.Get("FoodCanVegetables"), null, ModTranslation.Get("FoodCanVegetables"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/FoodCanVegetables.png".
+            // Resolves to "LivestockAndAgricultureMOD/FoodCanVegetables.png".
             var foodCanVegetablesGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "FoodCanVegetables.png"
             );
@@ -27,6 +27,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(foodCanVegetablesProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var mackerelStr = Proto.CreateStr(ModIds.Products.Mackerel, ModTranslation.Get("Mackerel"), null, ModTranslation.Get("Mackerel"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/Mackerel.png".
+            // Resolves to "LivestockAndAgricultureMOD/Mackerel.png".
             var mackerelGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "Mackerel.png"
             );
@@ -28,6 +28,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(mackerelProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

@@ -40,7 +40,7 @@ namespace LivestockAndAgricultureMOD.Products
                 .SetColor((ColorRgba)0xFFFFFF) // White fluid milk
                 .SetTransportColor((ColorRgba)0xFFD700) // Golden transport color
                 .SetTransportAccentColor((ColorRgba)0xFFFFF0) // Ivory accent color
-                .SetCustomIconPath("Assets/LivestockAndAgricultureMOD/milk.png") // Use custom milk icon
+                .SetCustomIconPath("LivestockAndAgricultureMOD/milk.png") // Use custom milk icon
                 .BuildAndAdd();
 
             // Verify the product was actually registered

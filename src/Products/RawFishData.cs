@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var rawFishStr = Proto.CreateStr(ModIds.Products.RawFish, ModTranslation.Get("RawFish"), null, ModTranslation.Get("RawFish"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/RawFish.png".
+            // Resolves to "LivestockAndAgricultureMOD/RawFish.png".
             var rawFishGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "RawFish.png"
             );
@@ -28,6 +28,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(rawFishProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

@@ -12,7 +12,7 @@ namespace LivestockAndAgricultureMOD.Products
             // The same translated text fills both the name and the fourth argument.
             var sardineStr = Proto.CreateStr(ModIds.Products.Sardines, ModTranslation.Get("Sardines"), null, ModTranslation.Get("Sardines"));
 
-            // Resolves to "Assets/LivestockAndAgricultureMOD/Sardines.png", matching the plural
+            // Resolves to "LivestockAndAgricultureMOD/Sardines.png", matching the plural
             // id.
             var sardineGfx = ProductGfxHelper.CreateBoxGfx(
                 modAssetsPath + "Sardines.png"
@@ -29,6 +29,6 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(sardineProduct);
         }
 
-        private const string modAssetsPath = "Assets/LivestockAndAgricultureMOD/";
+        private const string modAssetsPath = "LivestockAndAgricultureMOD/";
     }
 }

@@ -26,7 +26,7 @@ namespace LivestockAndAgricultureMOD.Products
             
             // Uses default transport colours; the coloured overload would be needed to tint the
             // box.
-            var gfx = ProductGfxHelper.CreateBoxGfx("Assets/LivestockAndAgricultureMOD/Swordfish.png");
+            var gfx = ProductGfxHelper.CreateBoxGfx("LivestockAndAgricultureMOD/Swordfish.png");
             
             // The nullable quantity of 1 is passed through to the proto unchanged; the product can
             // ride belts and vehicles.

@@ -25,7 +25,7 @@ namespace LivestockAndAgricultureMOD.Products
             );
             
             // Default transport colours, as for swordfish.
-            var gfx = ProductGfxHelper.CreateBoxGfx("Assets/LivestockAndAgricultureMOD/Tuna.png");
+            var gfx = ProductGfxHelper.CreateBoxGfx("LivestockAndAgricultureMOD/Tuna.png");
             
             // Same quantity and transport settings as swordfish, so both goods behave alike in
             // logistics.

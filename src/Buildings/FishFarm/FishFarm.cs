@@ -725,6 +725,7 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
           // The old buffer is detached from logistics and emptied first, and its contents are
           // returned to global storage, so no fish is lost when the product changes.
           m_autoLogisticsHelper.TryRemoveOutputBuffer(buffer);
+          m_productsManager.AssetManager.RemoveGlobalOutput(buffer);
           Quantity quantity = buffer.Clear();
           Context.AssetTransactionManager.StoreProduct(new ProductQuantity(buffer.Product, quantity), null);
           // The rate is computed before the buffer is swapped, so the new product matches neither

@@ -56,7 +56,7 @@ namespace LivestockAndAgricultureMOD.Buildings
                 "   [2][2][2][2][2]   ");
             EntityCostsTpl costs = new EntityCostsTpl.Builder().CP(30).MaintenanceT1(2).Workers(4);
             var gfx = new LayoutEntityProto.Gfx("Assets/Base/Buildings/FishFarm.prefab",
-                customIconPath: "Assets/LivestockAndAgricultureMOD/FishFarm.png",
+                customIconPath: "LivestockAndAgricultureMOD/FishFarm.png",
                 categories: registrator.GetCategoriesProtos(Ids.ToolbarCategories.MachinesFood));
             var baitOptions = ImmutableArray.Create(
                 new FishFarmProto.BaitOption(db.GetOrThrow<ProductProto>(Ids.Products.AnimalFeed), 25.Percent()),
