@@ -417,16 +417,16 @@ namespace LivestockAndAgricultureMOD
             pestLevelUi.ProductName(new LocStrFormatted(ModTranslation.Get("Pest Level")));
 
             // Row that keeps the pesticide slider and pest level bar centered together
-            var pockeyRow = new Row(null, null, null);
-            pockeyRow.AlignItemsStretch();
+            var pesticideRow = new Row(null, null, null);
+            pesticideRow.AlignItemsStretch();
             // Each half takes 50% so the two bars have equal width.
             pesticideBufferUi.FlexBasis(50.Percent());
             pestLevelUi.FlexBasis(50.Percent());
-            ((UiComponent)pockeyRow).Add((UiComponent)pesticideBufferUi);
-            ((UiComponent)pockeyRow).Add((UiComponent)pestLevelUi);
+            ((UiComponent)pesticideRow).Add((UiComponent)pesticideBufferUi);
+            ((UiComponent)pesticideRow).Add((UiComponent)pestLevelUi);
 
             // The panel shows for every farm inspector but is hidden below for field farms.
-            var pesticidePanel = __instance.AddPanel((UiComponent)pockeyRow);
+            var pesticidePanel = __instance.AddPanel((UiComponent)pesticideRow);
             pesticidePanel.Visible(false);
             pesticidePanel.ObserveVisible(__instance.MainBody, () =>
             {

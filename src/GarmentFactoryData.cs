@@ -15,7 +15,7 @@ namespace LivestockAndAgricultureMOD
     {
         public void RegisterData(ProtoRegistrator registrator)
         {
-            Duration houseBuildingTime = 30.Seconds();
+            Duration recipeDuration = 30.Seconds();
             var SewingMachineAnimationPeriodBase = Duration.FromKeyframes(600);
             Percent SewingMachineAnimationSpeedMod = 150.Percent();
             // The base period is divided by the 150% speed, so the sewing animation lasts two
@@ -28,11 +28,11 @@ namespace LivestockAndAgricultureMOD
             // Robot cycles are rounded up so the polishing loop covers the whole recipe time left
             // after the sewing animation, plus three seconds of input/output time minus one
             // second.
-            var numCycles = ((houseBuildingTime - SewingMachineAnimationTime + InputOutputAnimationTime - 1.Seconds()).Ticks / RobotAnimationPeriod.Ticks.ToFix32()).ToIntCeiled();
+            var numCycles = ((recipeDuration - SewingMachineAnimationTime + InputOutputAnimationTime - 1.Seconds()).Ticks / RobotAnimationPeriod.Ticks.ToFix32()).ToIntCeiled();
             // Ratio of the rounded-up cycle count to the exact fractional count, so the extra
             // cycles play slightly faster and still fit the same span.
             var animationSpeedMod = Percent.FromRatio(numCycles.ToFix32(),
-                (houseBuildingTime - SewingMachineAnimationTime + InputOutputAnimationTime - 1.Seconds()).Ticks / RobotAnimationPeriod.Ticks.ToFix32(), false);
+                (recipeDuration - SewingMachineAnimationTime + InputOutputAnimationTime - 1.Seconds()).Ticks / RobotAnimationPeriod.Ticks.ToFix32(), false);
 
             var machine = registrator.MachineProtoBuilder
             .Start(ModTranslation.Get("clothing factory"), ModIds.Buildings.GarmentFactory, "name of a machine")
@@ -74,7 +74,7 @@ namespace LivestockAndAgricultureMOD
                 .AddInput<RecipeProtoBuilder.State>(1, Ids.Products.Iron,  arg_name: "B")
                 .AddInput<RecipeProtoBuilder.State>(1, Ids.Products.FuelGas, arg_name: "C")
                 .AddOutput<RecipeProtoBuilder.State>(1, Clothing.ClothingId, arg_name: "X")
-                .SetDuration(houseBuildingTime)
+                .SetDuration(recipeDuration)
                 .BuildAndAdd();
         }
 

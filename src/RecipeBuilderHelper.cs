@@ -18,11 +18,11 @@ namespace LivestockAndAgricultureMOD
         public static RecipeProtoBuilder.State StartWithName(
             this RecipeProtoBuilder builder, string englishName, RecipeProto.ID recipeId)
         {
-            RecipeProtoBuilder.State __result = builder.Start(recipeId);
+            RecipeProtoBuilder.State state = builder.Start(recipeId);
             // The key is the recipe id plus "__name", with englishName as the fallback text.
-            LocStr locStr = ModTranslation.LocCompat.Str(recipeId.Value + "__name", englishName);
-            NameField.SetValue(__result, locStr);
-            return __result;
+            LocStr locStr = ModTranslation.LocCompat.Str(recipeId.Value + ModTranslation.LocCompat.NAME_SUFFIX, englishName);
+            NameField.SetValue(state, locStr);
+            return state;
         }
     }
 }

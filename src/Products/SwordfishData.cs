@@ -17,7 +17,7 @@ namespace LivestockAndAgricultureMOD.Products
     {
         public void RegisterData(ProtoRegistrator registrator)
         {
-            var proto = Proto.CreateStr(
+            var strings = Proto.CreateStr(
                 ModIds.Products.Swordfish,
                 ModTranslation.Get("Swordfish"),
                 null,
@@ -33,7 +33,7 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(
                 new CountableProductProto(
                     ModIds.Products.Swordfish,
-                    proto,
+                    strings,
                     gfx,
                     1.Quantity().AsNullable(),
                     isTransportable: true

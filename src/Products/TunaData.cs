@@ -17,7 +17,7 @@ namespace LivestockAndAgricultureMOD.Products
     {
         public void RegisterData(ProtoRegistrator registrator)
         {
-            var proto = Proto.CreateStr(
+            var strings = Proto.CreateStr(
                 ModIds.Products.Tuna,
                 ModTranslation.Get("Tuna"),
                 null,
@@ -32,7 +32,7 @@ namespace LivestockAndAgricultureMOD.Products
             registrator.PrototypesDb.Add(
                 new CountableProductProto(
                     ModIds.Products.Tuna,
-                    proto,
+                    strings,
                     gfx,
                     1.Quantity().AsNullable(),
                     isTransportable: true

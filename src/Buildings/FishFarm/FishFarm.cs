@@ -384,11 +384,11 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
 
           if (this.m_fishTypeAPartialAccumulation > PartialQuantity.One)
           {
-              Quantity quantity = this.StoreAsMuchAsReturnStored(this.m_fishTypeABuffer, this.m_fishTypeAPartialAccumulation.IntegerPart);
-              if (quantity.IsPositive)
+              Quantity stored = this.StoreAsMuchAsReturnStored(this.m_fishTypeABuffer, this.m_fishTypeAPartialAccumulation.IntegerPart);
+              if (stored.IsPositive)
               {
-                  this.m_fishTypeAPartialAccumulation -= quantity.AsPartial;
-                  this.m_productsManager.ProductCreated(this.m_fishTypeABuffer.Product, quantity, CreateReason.ManualProduction);
+                  this.m_fishTypeAPartialAccumulation -= stored.AsPartial;
+                  this.m_productsManager.ProductCreated(this.m_fishTypeABuffer.Product, stored, CreateReason.ManualProduction);
               }
               else
               {
@@ -398,11 +398,11 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
 
           if (this.m_fishTypeBPartialAccumulation > PartialQuantity.One)
           {
-              Quantity quantity2 = this.StoreAsMuchAsReturnStored(this.m_fishTypeBBuffer, this.m_fishTypeBPartialAccumulation.IntegerPart);
-              if (quantity2.IsPositive)
+              Quantity stored = this.StoreAsMuchAsReturnStored(this.m_fishTypeBBuffer, this.m_fishTypeBPartialAccumulation.IntegerPart);
+              if (stored.IsPositive)
               {
-                  this.m_fishTypeBPartialAccumulation -= quantity2.AsPartial;
-                  this.m_productsManager.ProductCreated(this.m_fishTypeBBuffer.Product, quantity2, CreateReason.ManualProduction);
+                  this.m_fishTypeBPartialAccumulation -= stored.AsPartial;
+                  this.m_productsManager.ProductCreated(this.m_fishTypeBBuffer.Product, stored, CreateReason.ManualProduction);
               }
               else
               {
@@ -415,11 +415,11 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
               this.m_partialBaitConsumed += this.Prototype.BaitPerDay / 60;
               if (this.m_partialBaitConsumed >= PartialQuantity.One)
               {
-                  Quantity quantity3 = this.m_baitInputBuffer.RemoveAsMuchAs(this.m_partialBaitConsumed.IntegerPart);
-                  if (quantity3.IsPositive)
+                  Quantity removedBait = this.m_baitInputBuffer.RemoveAsMuchAs(this.m_partialBaitConsumed.IntegerPart);
+                  if (removedBait.IsPositive)
                   {
-                      this.m_partialBaitConsumed -= quantity3.AsPartial;
-                      this.m_productsManager.ProductDestroyed(this.m_baitInputBuffer.Product, quantity3, DestroyReason.Spoiled);
+                      this.m_partialBaitConsumed -= removedBait.AsPartial;
+                      this.m_productsManager.ProductDestroyed(this.m_baitInputBuffer.Product, removedBait, DestroyReason.Spoiled);
                   }
               }
 
@@ -447,11 +447,11 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
            // production back until the next day's catch pushes it over One again.
            if (this.m_fishTypeAPartialAccumulation > PartialQuantity.One)
            {
-               Quantity quantity = this.StoreAsMuchAsReturnStored(this.m_fishTypeABuffer, this.m_fishTypeAPartialAccumulation.IntegerPart);
-               if (quantity.IsPositive)
+               Quantity stored = this.StoreAsMuchAsReturnStored(this.m_fishTypeABuffer, this.m_fishTypeAPartialAccumulation.IntegerPart);
+               if (stored.IsPositive)
                {
-                   this.m_fishTypeAPartialAccumulation -= quantity.AsPartial;
-                   this.m_productsManager.ProductCreated(this.m_fishTypeABuffer.Product, quantity, CreateReason.ManualProduction);
+                   this.m_fishTypeAPartialAccumulation -= stored.AsPartial;
+                   this.m_productsManager.ProductCreated(this.m_fishTypeABuffer.Product, stored, CreateReason.ManualProduction);
                }
                else
                {
@@ -461,11 +461,11 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
 
            if (this.m_fishTypeBPartialAccumulation > PartialQuantity.One)
            {
-               Quantity quantity2 = this.StoreAsMuchAsReturnStored(this.m_fishTypeBBuffer, this.m_fishTypeBPartialAccumulation.IntegerPart);
-               if (quantity2.IsPositive)
+               Quantity stored = this.StoreAsMuchAsReturnStored(this.m_fishTypeBBuffer, this.m_fishTypeBPartialAccumulation.IntegerPart);
+               if (stored.IsPositive)
                {
-                   this.m_fishTypeBPartialAccumulation -= quantity2.AsPartial;
-                   this.m_productsManager.ProductCreated(this.m_fishTypeBBuffer.Product, quantity2, CreateReason.ManualProduction);
+                   this.m_fishTypeBPartialAccumulation -= stored.AsPartial;
+                   this.m_productsManager.ProductCreated(this.m_fishTypeBBuffer.Product, stored, CreateReason.ManualProduction);
                }
                else
                {
@@ -484,11 +484,11 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
                    // RemoveAsMuchAs may remove less than requested. Only the amount actually
                    // removed is subtracted, and it is reported as destroyed so the product totals
                    // stay balanced.
-                   Quantity quantity3 = this.m_baitInputBuffer.RemoveAsMuchAs(this.m_partialBaitConsumed.IntegerPart);
-                   if (quantity3.IsPositive)
+                   Quantity removedBait = this.m_baitInputBuffer.RemoveAsMuchAs(this.m_partialBaitConsumed.IntegerPart);
+                   if (removedBait.IsPositive)
                    {
-                       this.m_partialBaitConsumed -= quantity3.AsPartial;
-                       this.m_productsManager.ProductDestroyed(this.m_baitInputBuffer.Product, quantity3, DestroyReason.Spoiled);
+                       this.m_partialBaitConsumed -= removedBait.AsPartial;
+                       this.m_productsManager.ProductDestroyed(this.m_baitInputBuffer.Product, removedBait, DestroyReason.Spoiled);
                    }
                }
         }
@@ -586,29 +586,29 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
            {
                if (ioPortData.Name == this.Prototype.FishTypeAOutputPortName)
                {
-                   Quantity quantity = this.m_fishTypeABuffer.Quantity;
-                   if (quantity.IsPositive)
+                   Quantity stock = this.m_fishTypeABuffer.Quantity;
+                   if (stock.IsPositive)
                    {
                        // SendAsMuchAs returns what was not accepted, so subtracting that from the
                        // stock gives the amount actually sent, and that amount is what gets
                        // removed.
-                       Quantity quantity2 = quantity - ioPortData.SendAsMuchAs(this.m_fishTypeABuffer.Product.WithQuantity(quantity));
-                       if (quantity2.IsPositive)
+                       Quantity sent = stock - ioPortData.SendAsMuchAs(this.m_fishTypeABuffer.Product.WithQuantity(stock));
+                       if (sent.IsPositive)
                        {
-                           this.m_fishTypeABuffer.RemoveExactly(quantity2);
+                           this.m_fishTypeABuffer.RemoveExactly(sent);
                            this.m_autoLogisticsHelper.OnProductSentToPort(this.m_fishTypeABuffer);
                        }
                    }
                }
                else if (ioPortData.Name == this.Prototype.FishTypeBOutputPortName)
                {
-                   Quantity quantity3 = this.m_fishTypeBBuffer.Quantity;
-                   if (quantity3.IsPositive)
+                   Quantity stock = this.m_fishTypeBBuffer.Quantity;
+                   if (stock.IsPositive)
                    {
-                       Quantity quantity4 = quantity3 - ioPortData.SendAsMuchAs(this.m_fishTypeBBuffer.Product.WithQuantity(quantity3));
-                       if (quantity4.IsPositive)
+                       Quantity sent = stock - ioPortData.SendAsMuchAs(this.m_fishTypeBBuffer.Product.WithQuantity(stock));
+                       if (sent.IsPositive)
                        {
-                           this.m_fishTypeBBuffer.RemoveExactly(quantity4);
+                           this.m_fishTypeBBuffer.RemoveExactly(sent);
                            this.m_autoLogisticsHelper.OnProductSentToPort(this.m_fishTypeBBuffer);
                        }
                    }
@@ -733,8 +733,8 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
           PartialQuantity catchRate = CalculateScaledCatchRate(fishProduct);
           // Capacity is the monthly rate times 12, rounded, with a floor of 150. For example, 7.25
           // gives 87, so capacity becomes 150, and 20 gives 240.
-          Quantity quantity2 = (catchRate * 12).ToQuantityRounded().Max(150.Quantity());
-          GlobalOutputBuffer globalOutputBuffer = new GlobalOutputBuffer(quantity2, fishProduct, this.m_productsManager, 15, this, false);
+          Quantity capacity = (catchRate * 12).ToQuantityRounded().Max(150.Quantity());
+          GlobalOutputBuffer globalOutputBuffer = new GlobalOutputBuffer(capacity, fishProduct, this.m_productsManager, 15, this, false);
            if (outputSlot == FishFarm.FishOutputSlot.TypeA)
            {
                this.m_fishTypeABuffer = globalOutputBuffer;
@@ -763,7 +763,7 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
           }
           else if (fishProduct == m_fishTypeBBuffer.Product)
           {
-              baseRate = Prototype.FishTypeBBasedCatch;
+              baseRate = Prototype.FishTypeBBaseCatch;
           }
           else
           {
@@ -922,15 +922,15 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
           {
               this.m_productsManager.AssetManager.RemoveGlobalOutput(this.m_fishTypeBBuffer);
               this.m_productsManager.AssetManager.AddGlobalOutput(this.m_fishTypeBBuffer, 15, this.CreateOption<IEntity>());
-              Mafi.Core.Products.ProductStats productStats2 = this.m_productsManager.GetStatsFor(this.m_fishTypeBBuffer.Product);
-              System.Reflection.FieldInfo field2 = typeof(Mafi.Core.Entities.Static.GlobalOutputBuffer).GetField("m_productStats", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-              if (field2 != null)
+              Mafi.Core.Products.ProductStats productStats = this.m_productsManager.GetStatsFor(this.m_fishTypeBBuffer.Product);
+              System.Reflection.FieldInfo field = typeof(Mafi.Core.Entities.Static.GlobalOutputBuffer).GetField("m_productStats", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+              if (field != null)
               {
-                  field2.SetValue(this.m_fishTypeBBuffer, productStats2);
+                  field.SetValue(this.m_fishTypeBBuffer, productStats);
               }
               if (this.m_fishTypeBBuffer.Quantity.IsPositive)
               {
-                  productStats2.StoredAvailableQuantityChange(this.m_fishTypeBBuffer.Quantity, true);
+                  productStats.StoredAvailableQuantityChange(this.m_fishTypeBBuffer.Quantity, true);
               }
           }
       }

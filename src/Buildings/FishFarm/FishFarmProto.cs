@@ -44,7 +44,7 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
         /// Fish caught per month into each slot before bait and the shared-fish cut.
         /// </summary>
         public readonly PartialQuantity FishTypeABaseCatch;
-        public readonly PartialQuantity FishTypeBBasedCatch;
+        public readonly PartialQuantity FishTypeBBaseCatch;
         public readonly ImmutableArray<AnimationParams> AnimationParams;
         public TierData TierData { get; } = new TierData();
 
@@ -68,7 +68,7 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
             FishTypeABaseCatch = fishTypeABaseCatch;
             FishTypeB = fishTypeB;
             FishTypeBBufferCapacity = fishTypeBBufferCapacity;
-            FishTypeBBasedCatch = fishTypeBBaseCatch;
+            FishTypeBBaseCatch = fishTypeBBaseCatch;
             AnimationParams = animationParams;
         }
 
