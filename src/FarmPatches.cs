@@ -380,7 +380,7 @@ namespace LivestockAndAgricultureMOD
                 return entity is Farm farm && farm.Prototype.IsGreenhouse;
             });
 
-            ((UiComponent)__instance.TopRightButtons).Add(pesticideButton);
+            __instance.TopRightButtons.Add(pesticideButton);
 
             // Add pesticide buffer slider and pest level bar side-by-side
             var pesticideBufferUi = new BufferWithSlider(false, false);
@@ -422,11 +422,11 @@ namespace LivestockAndAgricultureMOD
             // Each half takes 50% so the two bars have equal width.
             pesticideBufferUi.FlexBasis(50.Percent());
             pestLevelUi.FlexBasis(50.Percent());
-            ((UiComponent)pesticideRow).Add((UiComponent)pesticideBufferUi);
-            ((UiComponent)pesticideRow).Add((UiComponent)pestLevelUi);
+            pesticideRow.Add(pesticideBufferUi);
+            pesticideRow.Add(pestLevelUi);
 
             // The panel shows for every farm inspector but is hidden below for field farms.
-            var pesticidePanel = __instance.AddPanel((UiComponent)pesticideRow);
+            var pesticidePanel = __instance.AddPanel(pesticideRow);
             pesticidePanel.Visible(false);
             pesticidePanel.ObserveVisible(__instance.MainBody, () =>
             {

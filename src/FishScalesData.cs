@@ -28,7 +28,7 @@ namespace LivestockAndAgricultureMOD
                 false,
                 Mafi.ColorRgba.Empty,
                 null,
-                (Mafi.Option<string>)"LivestockAndAgricultureMOD/FishScales.png");
+                "LivestockAndAgricultureMOD/FishScales.png");
 
             // Not storable but discardable, so surplus can be dumped rather than warehoused.
             var proto = new LooseProductProto(
@@ -43,7 +43,7 @@ namespace LivestockAndAgricultureMOD
                 showExtraRemovalConfirmation: false,
                 bulkId: null,
                 maxTransportBundle: null,
-                unitVolume: Mafi.QuantityExtensions.Quantity(1));
+                unitVolume: 1.Quantity());
 
             // Added straight to the database, skipping any builder checks.
             registrator.PrototypesDb.Add<LooseProductProto>(proto);

@@ -166,7 +166,7 @@ namespace LivestockAndAgricultureMOD {
       try {
         // The resolved manager is not kept; this only shows in the log whether the service can be
         // reached.
-        var entitiesManager = resolver.Resolve<IEntitiesManager>();
+        resolver.Resolve<IEntitiesManager>();
         Log.Info("[LivestockMOD] IEntitiesManager resolved successfully");
       }
       catch (System.Exception ex) {

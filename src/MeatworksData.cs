@@ -28,7 +28,7 @@ namespace LivestockAndAgricultureMOD
         public void RegisterData(ProtoRegistrator registrator)
         {
             // Building
-            MachineProto machine = (MachineProto)registrator.MachineProtoBuilder
+            MachineProto machine = registrator.MachineProtoBuilder
                 .Start(ModTranslation.Get("meat packing plant"), ModIds.Buildings.Meatworks, "name of a machine")
                 .Description(ModTranslation.Get("Used to separate cattle by-products"), ModTranslation.Get("Decompose cattle by-products into minced meat and cowhide"))
                 .SetCost(Mafi.Base.Costs.Machines.Shredder)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Mafi;
 using Mafi.Core.Mods;
 using Mafi.Core.Prototypes;
@@ -42,7 +41,7 @@ namespace LivestockAndAgricultureMOD
                 pesticideGfx,
                 false,
                 default(Quantity?),
-                (IEnumerable<Tag>)null
+                null
             );
 
             // Only after this Add can GetOrThrow find the product. Code that needs pesticide must

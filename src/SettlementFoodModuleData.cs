@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Mafi;
 using Mafi.Core;
 using Mafi.Core.Mods;
@@ -66,10 +65,10 @@ namespace LivestockAndAgricultureMOD
                     new Mafi.Collections.ImmutableCollections.ImmutableArray<Mafi.Core.Entities.Static.Layout.ToolbarEntryData>?(registrator.GetCategoriesProtos(new Proto.ID[] { Ids.ToolbarCategories.Housing })),
                     false,
                     false,
-                    (string)null,
-                    (IReadOnlyDictionary<string, string>)null,
+                    null,
+                    null,
                     default(Mafi.Collections.ImmutableCollections.ImmutableArray<string>),
-                    (string)null,
+                    null,
                     int.MaxValue,
                     false,
                     false,

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Mafi;
 using Mafi.Core.Mods;
 using Mafi.Core.Prototypes;
@@ -60,7 +59,7 @@ namespace LivestockAndAgricultureMOD.Products
                 false,
                 default(ProductProto.ID?),
                 default(PartialQuantity?),
-                (IEnumerable<Tag>)null
+                null
             ), false);
         }
     }

@@ -44,7 +44,7 @@ namespace LivestockAndAgricultureMOD.Products
                 .BuildAndAdd();
 
             // Verify the product was actually registered
-            var milkProduct = registrator.PrototypesDb.GetOrThrow<ProductProto>(MilkFluid.MilkFluidId);
+            registrator.PrototypesDb.GetOrThrow<ProductProto>(MilkFluid.MilkFluidId);
         }
     }
 }

@@ -164,7 +164,7 @@ namespace LivestockAndAgricultureMOD.World
                     pair,
                     village,
                     tradeDockManager,
-                    (IProductsManager)productsManager,
+                    productsManager,
                     simLoopEvents,
                     transactionManager,
                     upointsManager,

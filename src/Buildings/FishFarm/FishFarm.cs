@@ -282,7 +282,7 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
            m_fishTypeBPartialAccumulation = PartialQuantity.Zero;
            this.AnimationStatesProvider = animationStateFactory.CreateProviderFor(this);
           // Production is driven by this daily callback. OnDestroy removes it again.
-          m_calendar.NewDay.Add<FishFarm>(this, new Action(ProcessDailyAccumulation));
+          m_calendar.NewDay.Add<FishFarm>(this, ProcessDailyAccumulation);
 
           m_autoLogisticsHelper = new AutoBufferLogisticsHelper(this, new EntityGeneralPriorityProvider(this), new EntityGeneralPriorityProvider(this), vehicleBuffersRegistry);
 
@@ -527,17 +527,14 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
            {
                return baseRate;
            }
-           ImmutableArray<FishFarmProto.BaitOption>.Enumerator enumerator = this.Prototype.BaitOptions.GetEnumerator();
-           while (enumerator.MoveNext())
+           foreach (FishFarmProto.BaitOption baitOption in this.Prototype.BaitOptions)
            {
-               FishFarmProto.BaitOption baitOption = enumerator.Current;
                if (this.m_baitInputBuffer.Product == baitOption.Product)
                {
                    // CatchMultiplier is a bonus added on top of 100%. A bait option of 50% turns 7
                    // per month into 10.5. When the stored bait product matches no option, no bonus
                    // applies.
-                   Percent percent = 100.Percent() + baitOption.CatchMultiplier;
-                   return baseRate.ScaledBy(percent);
+                   return baseRate.ScaledBy(100.Percent() + baitOption.CatchMultiplier);
                }
            }
            return baseRate;
@@ -648,7 +645,7 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
            assetTransactionManager.ClearAndDestroyBuffer(this.m_baitInputBuffer);
            assetTransactionManager.ClearAndDestroyBuffer(this.m_fishTypeABuffer);
            assetTransactionManager.ClearAndDestroyBuffer(this.m_fishTypeBBuffer);
-          m_calendar.NewDay.Remove<FishFarm>(this, new Action(ProcessDailyAccumulation));
+          m_calendar.NewDay.Remove<FishFarm>(this, ProcessDailyAccumulation);
           base.OnDestroy();
        }
 

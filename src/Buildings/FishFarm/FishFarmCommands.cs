@@ -7,7 +7,6 @@ using Mafi.Core.Products;
 using Mafi.Core.Prototypes;
 using Mafi.Serialization;
 using Mafi.Unity.Ui.Library;
-using System;
 using System.Linq;
 using UnityEngine;
 
@@ -73,12 +72,12 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
             // an exception.
             if (!this.m_entitiesManager.TryGetEntity<FishFarm>(cmd.FishFarmId, out var entity))
             {
-                Log.Warning(string.Format("[LivestockMOD] FishFarm entity '{0}' was not found.", (object)cmd.FishFarmId));
-                cmd.SetResultError(string.Format("FishFarm entity '{0}' was not found.", (object)cmd.FishFarmId));
+                Log.Warning(string.Format("[LivestockMOD] FishFarm entity '{0}' was not found.", cmd.FishFarmId));
+                cmd.SetResultError(string.Format("FishFarm entity '{0}' was not found.", cmd.FishFarmId));
                 return;
             }
             entity.ToggleBaitUsage();
-            Log.Info(string.Format("[LivestockMOD] Toggled bait usage for FishFarm '{0}' to {1}.", (object)cmd.FishFarmId, (object)entity.IsBaitEnabled));
+            Log.Info(string.Format("[LivestockMOD] Toggled bait usage for FishFarm '{0}' to {1}.", cmd.FishFarmId, entity.IsBaitEnabled));
             cmd.SetResultSuccess();
         }
 
@@ -86,30 +85,29 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
         {
             if (!this.m_entitiesManager.TryGetEntity<FishFarm>(cmd.FishFarmId, out var entity))
             {
-                Log.Warning(string.Format("[LivestockMOD] FishFarm entity '{0}' was not found.", (object)cmd.FishFarmId));
-                cmd.SetResultError(string.Format("FishFarm entity '{0}' was not found.", (object)cmd.FishFarmId));
+                Log.Warning(string.Format("[LivestockMOD] FishFarm entity '{0}' was not found.", cmd.FishFarmId));
+                cmd.SetResultError(string.Format("FishFarm entity '{0}' was not found.", cmd.FishFarmId));
                 return;
             }
             // The product must be one of this farm prototype's own bait options; a product that
             // exists but is not listed there is rejected before any lookup.
-            bool flag = entity.Prototype.BaitOptions.Any<FishFarmProto.BaitOption>((Func<FishFarmProto.BaitOption, bool>)(b => b.Product.Id == cmd.BaitProductId));
-            if (!flag)
+            if (!entity.Prototype.BaitOptions.Any(b => b.Product.Id == cmd.BaitProductId))
             {
-                Log.Warning(string.Format("[LivestockMOD] Invalid bait product '{0}' for FishFarm '{1}'.", (object)cmd.BaitProductId, (object)cmd.FishFarmId));
-                cmd.SetResultError(string.Format("Invalid bait product '{0}'.", (object)cmd.BaitProductId));
+                Log.Warning(string.Format("[LivestockMOD] Invalid bait product '{0}' for FishFarm '{1}'.", cmd.BaitProductId, cmd.FishFarmId));
+                cmd.SetResultError(string.Format("Invalid bait product '{0}'.", cmd.BaitProductId));
                 return;
             }
             // Checked even after the option match, so the farm always receives a resolved proto
             // rather than a bare id.
-            Option<ProductProto> option = this.m_protosDb.Get<ProductProto>((Proto.ID)cmd.BaitProductId);
+            Option<ProductProto> option = this.m_protosDb.Get<ProductProto>(cmd.BaitProductId);
             if (option.IsNone)
             {
-                Log.Warning(string.Format("[LivestockMOD] Bait product '{0}' was not found in ProtosDb.", (object)cmd.BaitProductId));
-                cmd.SetResultError(string.Format("Bait product '{0}' was not found.", (object)cmd.BaitProductId));
+                Log.Warning(string.Format("[LivestockMOD] Bait product '{0}' was not found in ProtosDb.", cmd.BaitProductId));
+                cmd.SetResultError(string.Format("Bait product '{0}' was not found.", cmd.BaitProductId));
                 return;
             }
             entity.SetNewBaitType(option.Value);
-            Log.Info(string.Format("[LivestockMOD] Set bait product for FishFarm '{0}' to {1}.", (object)cmd.FishFarmId, (object)cmd.BaitProductId));
+            Log.Info(string.Format("[LivestockMOD] Set bait product for FishFarm '{0}' to {1}.", cmd.FishFarmId, cmd.BaitProductId));
             cmd.SetResultSuccess();
         }
 
@@ -117,15 +115,15 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
         {
             if (!this.m_entitiesManager.TryGetEntity<FishFarm>(cmd.FishFarmId, out var entity))
             {
-                Log.Warning(string.Format("[LivestockMOD] FishFarm entity '{0}' was not found.", (object)cmd.FishFarmId));
-                cmd.SetResultError(string.Format("FishFarm entity '{0}' was not found.", (object)cmd.FishFarmId));
+                Log.Warning(string.Format("[LivestockMOD] FishFarm entity '{0}' was not found.", cmd.FishFarmId));
+                cmd.SetResultError(string.Format("FishFarm entity '{0}' was not found.", cmd.FishFarmId));
                 return;
             }
-            Option<ProductProto> option = this.m_protosDb.Get<ProductProto>((Proto.ID)cmd.FishProductId);
+            Option<ProductProto> option = this.m_protosDb.Get<ProductProto>(cmd.FishProductId);
             if (option.IsNone)
             {
-                Log.Warning(string.Format("[LivestockMOD] Fish product '{0}' was not found in ProtosDb.", (object)cmd.FishProductId));
-                cmd.SetResultError(string.Format("Fish product '{0}' was not found.", (object)cmd.FishProductId));
+                Log.Warning(string.Format("[LivestockMOD] Fish product '{0}' was not found in ProtosDb.", cmd.FishProductId));
+                cmd.SetResultError(string.Format("Fish product '{0}' was not found.", cmd.FishProductId));
                 return;
             }
             ProductProto productProto = option.Value;
@@ -133,15 +131,15 @@ namespace LivestockAndAgricultureMOD.Buildings.FishFarm
             // before the slot is touched.
             if (!productProto.GetParam<FishingProductParam>().HasValue)
             {
-                Log.Warning(string.Format("[LivestockMOD] Product '{0}' is not a valid fish type.", (object)cmd.FishProductId));
-                cmd.SetResultError(string.Format("Product '{0}' is not a valid fish type.", (object)cmd.FishProductId));
+                Log.Warning(string.Format("[LivestockMOD] Product '{0}' is not a valid fish type.", cmd.FishProductId));
+                cmd.SetResultError(string.Format("Product '{0}' is not a valid fish type.", cmd.FishProductId));
                 return;
             }
             // Converts between the two same-named enums by comparison, not by casting, so their
             // numeric values need not line up.
             FishFarm.FishOutputSlot outputSlot = (cmd.OutputSlot == FishFarmSetFishTypeCmd.FishOutputSlot.TypeA) ? FishFarm.FishOutputSlot.TypeA : FishFarm.FishOutputSlot.TypeB;
             entity.SetNewFishType(productProto, outputSlot);
-            Log.Info(string.Format("[LivestockMOD] Set fish type for FishFarm '{0}' slot {1} to {2}.", (object)cmd.FishFarmId, (object)outputSlot, (object)cmd.FishProductId));
+            Log.Info(string.Format("[LivestockMOD] Set fish type for FishFarm '{0}' slot {1} to {2}.", cmd.FishFarmId, outputSlot, cmd.FishProductId));
             cmd.SetResultSuccess();
         }
     }
